@@ -1,0 +1,8 @@
+namespace Brimeto.Coordinates.Model
+{
+    public enum NEEType
+    {
+        Normalized = 0,
+        Orientated = 1
+    }
+}

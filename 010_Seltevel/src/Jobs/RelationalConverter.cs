@@ -1,0 +1,59 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+
+namespace Seltevel.Jobs
+{
+    public class RelationalConverter : IMultiValueConverter
+	{
+		public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+		{
+			try
+			{
+				string folderName = values[0] as string;
+
+				Label label = values[1] as Label;
+				var pixellength = new FormattedText(
+							"G",
+							CultureInfo.InvariantCulture,
+							FlowDirection.LeftToRight,
+							label.FontFamily.GetTypefaces().First(),
+							label.FontSize,
+							label.Foreground,
+							VisualTreeHelper.GetDpi(label).PixelsPerDip).Width;
+				var fullPixelLength = new FormattedText(
+							 folderName,
+							 CultureInfo.InvariantCulture,
+							 FlowDirection.LeftToRight,
+							 label.FontFamily.GetTypefaces().First(),
+							 label.FontSize,
+							 label.Foreground,
+							 VisualTreeHelper.GetDpi(label).PixelsPerDip).Width;
+
+				double totalLength = (double)values[2];
+
+
+				var divisions = (int)(totalLength / pixellength);
+
+				if (fullPixelLength + 60 > totalLength)//60 for "normal padding"
+				{
+					return "..." + folderName.Substring(folderName.Length - divisions);
+				}
+				else return folderName;
+			}
+			catch(Exception)
+			{
+				return values;
+			}
+		}
+
+		public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+		{
+			return null;
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using Seltevel.Common;
+using Seltevel.Data;
+using System.Net.Sockets;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+
+namespace Seltevel.Jobs
+{
+	/// <summary>
+	/// Interaction logic for SelectItemsView.xaml
+	/// </summary>
+	public partial class SelectItemsView : Window
+	{
+		public SelectItemsView()
+		{
+			InitializeComponent();
+		}
+	}
+}

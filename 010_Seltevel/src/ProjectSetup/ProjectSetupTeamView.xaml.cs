@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+
+namespace Seltevel.ProjectSetup
+{
+    /// <summary>
+    /// Interaction logic for ProjectSetupTeamView.xaml
+    /// </summary>
+    public partial class ProjectSetupTeamView : UserControl
+    {
+        public ProjectSetupTeamView()
+        {
+            InitializeComponent();
+        }
+
+        private async void Role_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if ((sender as ComboBox)?.DataContext is TeamListItem item)
+                await (DataContext as ProjectSetupTeamViewModel).OnRoleChanged(item.Person, e.AddedItems[0] as Team.UserRoleItem, e.RemovedItems[0] as Team.UserRoleItem);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Seltevel.ProjectsFeature
+{
+    public enum ProjectSortOption
+    {
+        Name,
+        LastModified,
+        LastVisited,
+        LocalOrCloudOnly,
+        StarredOrUnStarred
+    }
+}

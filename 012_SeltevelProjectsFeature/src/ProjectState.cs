@@ -1,0 +1,12 @@
+namespace Seltevel.ProjectsFeature
+{
+    public enum ProjectState
+    {
+        Uninitialized,
+        LocalOnly,
+        LocalAndCloud,
+        CloudOnly, 
+        RemovedRemotely,
+        UserRemoved
+    }
+}
