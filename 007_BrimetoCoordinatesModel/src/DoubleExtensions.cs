@@ -21,7 +21,7 @@ namespace Brimeto.Coordinates.Model
         /// Each position past the decimal place is 10% of the position before.
         /// </param>
         /// <returns></returns>
-        public static bool ApproxEqual(this double x, double that, uint decimalPlaces)
+        public static bool ApproxEqual(this double x, double that, uint decimalPlaces = 8)
         {
             double delta = Math.Abs(x * (1 / Math.Pow(10, decimalPlaces)));
             return Math.Abs(x - that) <= delta;
@@ -39,7 +39,7 @@ namespace Brimeto.Coordinates.Model
         /// Each position past the decimal place is 10% of the position before.
         /// </param>
         /// <returns></returns>
-        public static bool ApproxEqual(this double? x, double? that, uint decimalPlaces)
+        public static bool ApproxEqual(this double? x, double? that, uint decimalPlaces = 8)
         {
             if (!x.HasValue && !that.HasValue)
             {

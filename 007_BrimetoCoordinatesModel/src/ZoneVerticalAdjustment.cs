@@ -1,5 +1,4 @@
 using System;
-using Brimeto.Propagate;
 
 namespace Brimeto.Coordinates.Model
 {

@@ -23,7 +23,7 @@ namespace SurveyTools.JobConverter.ConverterProcess
       FileType fileType = FileType.Unknown;
       bool showHelp = false;
 
-      var options = new NDesk.Options.OptionSet() {
+      var options = new Mono.Options.OptionSet() {
         {
           "c|command=",
           "one of: list-versions, latest-version, get-info, can-upgrade, dump, export, upgrade, jxl-to-job, gsxml-to-job",
@@ -69,7 +69,7 @@ namespace SurveyTools.JobConverter.ConverterProcess
       {
         extra = options.Parse(args);
       }
-      catch (NDesk.Options.OptionException e)
+      catch (Mono.Options.OptionException e)
       {
         Console.Write("ConverterProcess: ");
         Console.WriteLine(e.Message);
