@@ -104,7 +104,7 @@ namespace Fusion
         /// <param name="parameter">The parameter.</param>
         /// <returns>Dialog result of the view.</returns>
         [Threading("This method can be used only from the UI thread.")]
-        object ShowDialog(string viewName, object parameter);
+        object ShowDialog(string viewName, object parameter = null);
 
         /// <summary>
         /// Opens a dialog of the host operating system, which allows selecting a file for opening.
@@ -130,6 +130,9 @@ namespace Fusion
         /// <returns>The selected file's path, or <c>null</c>.</returns>
         [Threading("This method can be used only from the UI thread.")]
         string[] ShowOpenFilePickerDialog(string caption, string initialFileName, string initialFolder, string[] customPlaces, bool allowMultiple, params FileType[] fileTypes);
+
+        [Threading("This method can be used only from the UI thread.")]
+        string[] ShowOpenFilePickerDialog(string caption, string initialFolder = null, bool allowMultipleFiles = false, params FileType[] fileTypes);
 
         /// <summary>
         /// Opens a dialog of the host operating system, which allows for selecting a file for saving.

@@ -70,6 +70,7 @@ namespace Seltevel
 	using MessageBox = System.Windows.MessageBox;
 	using Task = System.Threading.Tasks.Task;
 	using Timer = System.Timers.Timer;
+	using AuthenticationResult = global::Brimeto.Identity.AuthenticationResult;
 
 	[LocalizedResources("Locales/en-US.xaml")]
 	[LocalizedResources("Locales/ConnectDesktop/en-US.xaml")]

@@ -29,6 +29,7 @@ namespace Seltevel
     using System.Windows.Media;
     using System.Windows.Threading;
     using Timer = System.Timers.Timer;
+    using AuthenticationResult = global::Brimeto.Identity.AuthenticationResult;
     using ElsaTia.Common;
     using Brimeto.Connect.Client;
     using Brimeto.Connect.Client.Models;

@@ -2,7 +2,7 @@ using Autofac;
 using Seltevel.Common;
 using Seltevel.ProjectsFeature.ConnectAPI;
 using Fusion;
-using Fusion.App;
+using static Fusion.App;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -1,0 +1,9 @@
+namespace Fusion
+{
+    /// <summary>
+    /// Named by the host interfaces; this host offers no members of it.
+    /// </summary>
+    public interface IUserAuthentication
+    {
+    }
+}
