@@ -5,7 +5,6 @@ using System;
 using System.Threading.Tasks;
 using Brimeto.Connect.Data;
 using Brimeto.Connect.Data.Models;
-using static Brimeto.Connect.Data.Sync.Synchronizer;
 
 namespace Seltevel.ProjectsFeature
 {

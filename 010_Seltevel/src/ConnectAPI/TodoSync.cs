@@ -6,7 +6,6 @@ using Fusion;
 using Brimeto.Connect.Client;
 using Brimeto.Connect.Data.Sync;
 using Brimeto.Connect.Data;
-using Seltevel.Common.Sync;
 using System.Collections.Generic;
 using System.Threading;
 using Brimeto.Connect.Data.Models;

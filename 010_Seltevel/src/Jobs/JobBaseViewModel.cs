@@ -69,7 +69,7 @@ namespace Seltevel.Jobs
         protected async Task<XDocument> GetJxlFromJobService(string jobName, string jobTrnId)
         {
             var trnProjectId = jobServiceClient.GetProjectTrnId(CurrentProject.Identifier, CurrentProject.Location);
-            var attachmentsList = await jobServiceClient.GetJobAttachmentsList(jobTrnId, trnProjectId, collectorOnly: false);
+            var attachmentsList = await jobServiceClient.GetJobAttachmentsList(jobTrnId, trnProjectId, includeDownloadUrl: false);
             var jxlAttachment = attachmentsList?.FirstOrDefault(aa => aa.FileName.Equals(jobName+ ".jxl", StringComparison.InvariantCultureIgnoreCase));
 
             if(jxlAttachment != null)

@@ -47,7 +47,6 @@ using System.Windows.Data;
 using System.Windows.Threading;
 using System.Security.Cryptography;
 using System.Collections;
-using Seltevel.Common.ExtensionMethods;
 using Seltevel.ConnectAPI.Dashboard;
 using System.Configuration;
 using Brimeto.Connect.Client;

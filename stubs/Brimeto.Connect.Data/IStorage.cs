@@ -1,0 +1,24 @@
+// Replacement of the Brimeto Connect data SDK: each project's entities are kept in its folder (.storage) and synchronised with the service folder.
+using Brimeto.Connect.Data.Models;
+
+namespace Brimeto.Connect.Data
+{
+    public interface IStorage
+    {
+        FileStore Files { get; }
+
+        PersonStore Persons { get; }
+
+        GroupStore Groups { get; }
+
+        ProjectStore Project { get; }
+
+        AttachmentStore Attachments { get; }
+
+        EntityState GetState(Entity entity);
+
+        void SetProperty(Entity entity, string key, string value);
+
+        bool TryGetProperty(Entity entity, string key, out string value);
+    }
+}
