@@ -12,6 +12,18 @@ namespace Fusion
         /// <summary>
         /// Radian.
         /// </summary>
-        Radians = 2
+        Radians = 2,
+        /// <summary>
+        /// Gon (400 a circle).
+        /// </summary>
+        Gons = 3,
+        /// <summary>
+        /// Mil (6400 a circle).
+        /// </summary>
+        Mils = 4,
+        eDegrees = Degrees,
+        eRadians = Radians,
+        eGons = Gons,
+        eMils = Mils
     }
 }

@@ -1,0 +1,10 @@
+namespace Fusion.Formatting
+{
+    /// <summary>
+    /// Writes a quantity of any kind with the unit symbols given.
+    /// </summary>
+    public interface IQuantityFormatter
+    {
+        string ToString(object value, UnitSymbols symbols);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Fusion
+{
+    /// <summary>
+    /// Represents ratio units.
+    /// </summary>
+    public enum RatioUnit
+    {
+        None,
+        Percent,
+        Permille
+    }
+}
