@@ -905,9 +905,9 @@ namespace Seltevel.ProjectsFeature
         private void RemoveProjectsWithWrongVersion()
         {
             string show = Host.UI.ShowMessageDialog(
-                messageButtons: new[] { "Projects.RemoveLocalData", "Projects.CloseApplication" },
-                messageKey: "Projects.RemoveNotSupportedVersions",
-                defaultValueKey: "Projects.CloseApplication"
+                buttons: new[] { "Projects.RemoveLocalData", "Projects.CloseApplication" },
+                text: "Projects.RemoveNotSupportedVersions",
+                defaultButton: "Projects.CloseApplication"
                 );
 
             if (show == "Projects.RemoveLocalData")

@@ -7,6 +7,13 @@ namespace Seltevel.ProjectsFeature
         LocalAndCloud,
         CloudOnly, 
         RemovedRemotely,
-        UserRemoved
+        UserRemoved,
+        DELETED = RemovedRemotely,
+        Deleted = RemovedRemotely,
+        Invalid = UserRemoved,
+        Open = LocalAndCloud,
+        ProjectDrive = CloudOnly,
+        ActiveProject = LocalAndCloud,
+        ArchivedProject = LocalOnly
     }
 }

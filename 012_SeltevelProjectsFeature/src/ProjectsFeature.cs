@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Brimeto.Connect.Client.Models;
 using Brimeto.Connect.Data;
 using Brimeto.Connect.Data.Models;
+using Project = Brimeto.Connect.Data.Models.Project;
 
 namespace Seltevel.ProjectsFeature
 {

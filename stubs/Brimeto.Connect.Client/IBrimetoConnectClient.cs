@@ -19,5 +19,10 @@ namespace Brimeto.Connect.Client
         Task<IProjectClient> GetProjectClientAsync(Models.Project project);
 
         Task<Models.Profile> GetProfileAsync(string userIdentifier);
+
+        /// <summary>
+        /// Gets the projects the service holds.
+        /// </summary>
+        Task<IEnumerable<Models.Project>> GetProjectsAsync();
     }
 }

@@ -44,6 +44,8 @@ namespace Brimeto.Connect.Client
 
         public Task<Profile> GetProfileAsync(string userIdentifier) => client.GetProfileAsync(userIdentifier);
 
+        public Task<IEnumerable<Project>> GetProjectsAsync() => client.GetProjectsAsync();
+
         /// <summary>
         /// Calls the service's REST interface of the project; it offers POST projects/{id}/users, which adds a member.
         /// </summary>

@@ -56,6 +56,22 @@ namespace Brimeto.Connect.Data
         }
 
         /// <summary>
+        /// Sends the project's image to the service, in place of the one it has.
+        /// </summary>
+        public Task PushImageAsync(IRemoteStorage remote, string imagePath)
+        {
+            return Task.Run(() => ((SyncClient)remote).PushImage(imagePath));
+        }
+
+        /// <summary>
+        /// Brings the project's image from the service; false when the service has none.
+        /// </summary>
+        public Task<bool> PullImageAsync(IRemoteStorage remote, string imagePath)
+        {
+            return Task.Run(() => ((SyncClient)remote).PullImage(imagePath));
+        }
+
+        /// <summary>
         /// Sends the project record to the service, creating the project there when it is new.
         /// </summary>
         public Task PushAsync(IRemoteStorage remote)

@@ -36,6 +36,7 @@ namespace Brimeto.Connect.Data.Models
         /// <summary>
         /// Gets the revision of the working copy, counted from 1; null for folders and files never pulled or pushed.
         /// </summary>
+        [JsonIgnore]
         public int? Revision => SyncedVersion > 0 ? (int)SyncedVersion : (int?)null;
 
         public bool ReadOnly { get; set; }
@@ -67,14 +68,19 @@ namespace Brimeto.Connect.Data.Models
         [JsonProperty]
         internal long? SyncedParentId { get; set; }
 
+        [JsonIgnore]
         public bool IsFolder => Type == FolderType;
 
+        [JsonIgnore]
         public bool IsRootFolder => IsRoot;
 
+        [JsonIgnore]
         public LocalFile ParentFolder => ParentId.HasValue ? Storage.Files.Get(ParentId.Value) : null;
 
+        [JsonIgnore]
         public IEnumerable<LocalFile> Children => Storage.Files.Where(f => f.ParentId == Id).ToList();
 
+        [JsonIgnore]
         public IEnumerable<FileVersion> Versions => Storage.FileVersions.Where(v => v.FileId == Id).ToList();
 
         public LocalFileStatus GetStatus()

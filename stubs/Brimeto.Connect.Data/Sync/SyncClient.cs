@@ -64,6 +64,7 @@ namespace Brimeto.Connect.Data.Sync
                 return false;
             }
 
+            PullTeam();
             var project = storage.Project.Get();
             if (!project.IsModified)
             {

@@ -1,0 +1,8 @@
+namespace Seltevel.ProjectsSync.Model
+{
+    public enum NotifyType
+    {
+        Started,
+        Complete
+    }
+}

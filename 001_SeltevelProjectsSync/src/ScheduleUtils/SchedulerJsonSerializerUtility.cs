@@ -1,0 +1,8 @@
+using Seltevel.Utils;
+
+namespace Seltevel.ProjectsSync.ScheduleUtils
+{
+    public class SchedulerJsonSerializerUtility : JsonSerializerUtility, ISchedulerJsonSerializerUtility
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Seltevel.ProjectsFeature
+{
+    public partial class CreateProjectView
+    {
+        public CreateProjectView()
+        {
+            InitializeComponent();
+        }
+    }
+}

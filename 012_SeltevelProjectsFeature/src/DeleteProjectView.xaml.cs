@@ -1,0 +1,10 @@
+namespace Seltevel.ProjectsFeature
+{
+    public partial class DeleteProjectView
+    {
+        public DeleteProjectView()
+        {
+            InitializeComponent();
+        }
+    }
+}

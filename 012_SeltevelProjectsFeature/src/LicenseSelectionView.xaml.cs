@@ -1,0 +1,10 @@
+namespace Seltevel.ProjectsFeature
+{
+    public partial class LicenseSelectionView
+    {
+        public LicenseSelectionView()
+        {
+            InitializeComponent();
+        }
+    }
+}

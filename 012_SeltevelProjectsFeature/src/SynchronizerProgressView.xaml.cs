@@ -1,0 +1,10 @@
+namespace Seltevel.ProjectsFeature
+{
+    public partial class SynchronizerProgressView
+    {
+        public SynchronizerProgressView()
+        {
+            InitializeComponent();
+        }
+    }
+}
