@@ -30,7 +30,8 @@ namespace Seltevel
     using System.Windows.Threading;
     using Timer = System.Timers.Timer;
     using AuthenticationResult = global::Brimeto.Identity.AuthenticationResult;
-    using ElsaTia.Common;
+    using License = global::Brimeto.Connect.Client.Models.License;
+    using Project = global::Brimeto.Connect.Data.Models.Project;
     using Brimeto.Connect.Client;
     using Brimeto.Connect.Client.Models;
     using Brimeto.Connect.Data;
@@ -38,7 +39,6 @@ namespace Seltevel
     using Brimeto.Connect.Data.Sync;
     using global::Brimeto.Identity;
     using System.Windows;
-    using Brimeto.Connect.Client.ExtensionRequests;
     using global::FenraLor.Pipelines.API;
 
     public class MainWindowViewModel : WindowViewModel, IDisposable

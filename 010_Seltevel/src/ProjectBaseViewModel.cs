@@ -20,7 +20,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using Brimeto.Connect.Data;
 using Brimeto.Connect.Data.Models;
-using Brimeto.Connect.Data.Queries;
 using Brimeto.Coordinates.Model;
 using Brimeto.Identity.OAuth;
 using License = Brimeto.Connect.Data.Models.License;

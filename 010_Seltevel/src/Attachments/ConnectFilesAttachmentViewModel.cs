@@ -1,10 +1,8 @@
 namespace Seltevel.Attachments
 {
     using Seltevel.ConnectAPI;
-    using Seltevel.JobSetup;
     using Seltevel.OtherAPIs;
     using Seltevel.ProjectSetup;
-    using Seltevel.ProjSyncManager.Common.Config;
     using Seltevel.Utils;
     using System;
     using System.Collections.Generic;
@@ -12,8 +10,6 @@ namespace Seltevel.Attachments
     using System.Collections.Specialized;
     using System.Linq;
     using System.Windows;
-    using Seltevel.Localization;
-    using Seltevel.ProjectsSync.Common;
     using Brimeto.Connect.Data;
     using Fusion;
     using System.ComponentModel;
@@ -24,10 +20,7 @@ namespace Seltevel.Attachments
     using Seltevel.Common;
     using Brimeto.Connect.Data.Models;
     using Brimeto.Connect.Data.Sync;
-    using Seltevel.ConnectAPI.Exceptions;
     using System.Threading;
-    using Seltevel.Project;
-    using Seltevel.CustomControls;
 
     public class ConnectFilesAttachmentViewModel : ProjectSetupReferenceViewModel
     {
@@ -408,7 +401,7 @@ namespace Seltevel.Attachments
                 this.RaisePropertyChanged(nameof(this.IsEditing));
                 this.RaisePropertyChanged(nameof(this.FileTypesDescription));
             }
-            else if (e.PropertyName == nameof(IFileAttachmentSelector.FileTypesDescription))
+            else if (e.PropertyName == nameof(this.FileTypesDescription))
             {
                 this.RaisePropertyChanged(nameof(this.FileTypesDescription));
             }

@@ -9,32 +9,18 @@ using System.Windows.Input;
 using Fusion;
 using Fusion.Formatting;
 
-using Seltevel.CustomControls;
 using Brimeto.Coordinates.Model;
-using Seltevel.Coordinates;
-using Brimeto.Coordinates.Model.MapGrid;
-using ElsaTia.Common;
 using System.Net.NetworkInformation;
 
-using Seltevel.PointFormatConfigurationUI;
-using ElsaTia.UI.ConfigurationUI;
-using Fusion.Model;
 
 using Brimeto.Identity;
 
 using Brimeto.Connect.Client;
-using Brimeto.Connect.Client.Model;
-using Brimeto.Connect.Client.Models.Indexes;
 
-using Seltevel.FileFormat.Feature;
 
-using static ElsaTia.ProjectsFeature.ProjectsFeatureCommon;
 
-using Seltevel.CoordinateSystem;
 using Seltevel.Jobs.JobXMLSchema;
 
-using JobXMLGeodeticSchema = Seltevel.Jobs.JobXMLGeodeticSchema;
-using Seltevel.Jobs.JobXMLGeodeticSchema;
 using SeltevelColor = Seltevel.Jobs.JobXMLSchema;
 
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.XPath;
 using Seltevel.Common;
-using Seltevel.CustomControls;
 using Seltevel.Jobs.JobXMLSchema;
 using Fusion;
 using Brimeto.Coordinates.Model;

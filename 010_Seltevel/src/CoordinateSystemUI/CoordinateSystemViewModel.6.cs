@@ -1,8 +1,6 @@
 using Autofac;
 using Seltevel.ConnectAPI;
-using Seltevel.GdalTransform;
 using Seltevel.Jobs.JobXMLSchema;
-using Seltevel.Startup;
 using Seltevel.Utils;
 using CsvHelper;
 using Fusion;
@@ -16,7 +14,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Xml.XPath;
 using Brimeto.Coordinates.Model;
-using Brimeto.GeoSpatial.TransformationProjectionCore;
 using CoordinateSystem = Brimeto.Coordinates.Model.CoordinateSystem;
 
 namespace Seltevel.CoordinateSystemUI

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Seltevel.OtherAPIs;
 using System.Windows;
-using Seltevel.AnalyticsAPI;
 
 namespace Seltevel.CoordinateSystemUI
 {

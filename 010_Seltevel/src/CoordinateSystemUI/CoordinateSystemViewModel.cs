@@ -1,7 +1,5 @@
 using Autofac;
 using Seltevel.ConnectAPI;
-using Seltevel.Coordinates;
-using Seltevel.CustomControls;
 using Seltevel.Jobs.JobXMLSchema;
 using Seltevel.OtherAPIs;
 using Seltevel.Utils;
@@ -16,9 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Brimeto.Coordinates.Model;
-using Brimeto.Coordinates.Model.Earthmodel;
-using Brimeto.Coordinates.Services;
-using Brimeto.Coordinates.Services.param;
 using Enum = System.Enum;
 using ZoneKind = Brimeto.Coordinates.Model.ZoneType;
 

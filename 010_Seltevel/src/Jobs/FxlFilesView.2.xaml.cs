@@ -1,7 +1,6 @@
 using Seltevel.Attachments;
 using Seltevel.Common;
 using Seltevel.ConnectAPI;
-using Seltevel.Data;
 using Seltevel.Jobs;
 using Seltevel.OtherAPIs;
 using Fusion;

@@ -3,7 +3,6 @@ using Seltevel.Common;
 using Seltevel.Common.JobService;
 using Seltevel.Common.JobService.Response;
 using Seltevel.ConnectAPI;
-using Seltevel.CustomControls;
 using Seltevel.Jobs.JobXMLSchema;
 using Seltevel.OtherAPIs;
 using Seltevel.Utils;

@@ -1,6 +1,5 @@
 using Seltevel.Common;
 using Seltevel.ConnectAPI;
-using Seltevel.CustomControls;
 using Seltevel.OtherAPIs;
 using Seltevel.Utils;
 using Fusion.Formatting;
@@ -11,7 +10,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using static Seltevel.Jobs.JobXMLSchema;
+using Seltevel.Jobs.JobXMLSchema;
 
 namespace Seltevel.Jobs
 {

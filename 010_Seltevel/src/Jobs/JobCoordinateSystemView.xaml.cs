@@ -1,5 +1,4 @@
 using Seltevel.Common;
-using Seltevel.CustomControls;
 using Fusion.Formatting;
 using System.Windows;
 using System.Windows.Controls;

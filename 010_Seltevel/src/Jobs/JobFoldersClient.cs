@@ -1,6 +1,5 @@
 using Seltevel.Common;
 using Seltevel.ConnectAPI;
-using Seltevel.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,14 +7,12 @@ using Seltevel.OtherAPIs;
 using Fusion;
 using Seltevel.Common.JobService;
 using AutoUpdaterDotNET;
-using Seltevel.ScheduleExpiration;
 using Seltevel.Utils;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using System.Windows;
 using System.IO;
 using System.Threading.Tasks;
-using Seltevel.Dialogs;
 using Microsoft.Win32;
 
 namespace Seltevel.Jobs

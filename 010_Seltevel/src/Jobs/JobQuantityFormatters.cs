@@ -1,9 +1,7 @@
-using Seltevel.CustomControls;
 using System;
 using System.Globalization;
 using Fusion.Formatting;
 using Fusion;
-using Annotations;
 using Seltevel.Utils;
 using System.Security.Policy;
 using Seltevel.Jobs;

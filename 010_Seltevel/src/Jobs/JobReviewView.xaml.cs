@@ -1,5 +1,3 @@
-using Seltevel.CustomControls;
-using Seltevel.Dialogs;
 using Fusion;
 using System.Windows;
 using System.Windows.Controls;

@@ -669,7 +669,7 @@ namespace Seltevel.Jobs
             {
                 using (var p = new Progress())
                 {
-                    await todoSync.PullAttachmentsAsync(Host, sourceTodo.Identifier, p, attachment.LocalFile.Id);
+                    await todoSync.PullAttachmentsAsync(Host, sourceTodo.Identifier, p, new[] { attachment.LocalFile.Id });
                 }
             }
         }
@@ -1308,7 +1308,7 @@ namespace Seltevel.Jobs
                         {
                             using (var p = new Progress())
                             {
-                                await todoSync.PullAttachmentsAsync(Host, jobTodo.Identifier, p, jxlAttachment.LocalFile.Id);
+                                await todoSync.PullAttachmentsAsync(Host, jobTodo.Identifier, p, new[] { jxlAttachment.LocalFile.Id });
                             }
                         }
                     }

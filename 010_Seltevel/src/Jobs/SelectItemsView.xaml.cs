@@ -1,5 +1,4 @@
 using Seltevel.Common;
-using Seltevel.Data;
 using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
-using ElsaTia;
 
 namespace Seltevel.Jobs
 {

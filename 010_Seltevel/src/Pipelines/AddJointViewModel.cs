@@ -17,7 +17,6 @@ using Seltevel.ConnectAPI;
 using Seltevel.OtherAPIs;
 using Seltevel.Utils;
 using Brimeto.Connect.Data.Models;
-using GallaTro.JobConverter.API.Import.Feature;
 
 namespace Seltevel.Pipelines
 {

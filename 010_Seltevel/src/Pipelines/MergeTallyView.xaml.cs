@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using Brimeto.Identity;
-using TSU = BrimetoSyncManager.Utils;
-using Seltevel.TSM.API;
 using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Net.Http.Formatting;
@@ -15,7 +13,6 @@ using System.Net.NetworkInformation;
 using Brimeto.Connect.Client.Models;
 using Brimeto.Connect.Client.Common;
 using Brimeto.Connect.Client;
-using Brimeto.Connect.Client.Params;
 
 namespace Seltevel.Pipelines
 {

@@ -32,7 +32,6 @@ using Seltevel.Properties;
 using Seltevel.Utils;
 using FenraLor.Pipelines.API;
 using Seltevel.Common.Analytics;
-using Seltevel.Connect;
 
 namespace Seltevel.Pipelines
 {

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using Seltevel.Attachments;
-using Seltevel.Client;
 using Seltevel.Common;
 using Seltevel.ConnectAPI;
 using Seltevel.OtherAPIs;
@@ -19,7 +18,6 @@ using Brimeto.Connect.Data;
 using Brimeto.Connect.Data.Models;
 using SeltevelInterfaces;
 using FenraLor.Pipelines.API;
-using BrimetoSyncManagerProjectsFeature.Classes;
 
 namespace Seltevel.Pipelines
 {

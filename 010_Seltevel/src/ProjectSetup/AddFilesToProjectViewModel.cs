@@ -12,14 +12,11 @@ using Seltevel.Common;
 using Seltevel.Common.JobService;
 using Seltevel.ConnectAPI;
 using Seltevel.Jobs;
-using Seltevel.Jobs.BJobFile;
-using Seltevel.Jobs.Models;
 using Seltevel.OtherAPIs;
 using Seltevel.ProjectsFeature;
 using Seltevel.ProjectsFeature.ConnectAPI;
 using Seltevel.Utils;
 using Fusion;
-using Brimeto.Connect.Data.ExtensionMethods;
 
 namespace Seltevel.ProjectSetup
 {

@@ -2,7 +2,6 @@ using MapControl;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using BrimetoSyncManager.Maping.TileLayers;
 
 namespace Seltevel.ProjectSetup
 {

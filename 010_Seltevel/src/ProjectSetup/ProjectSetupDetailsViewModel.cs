@@ -2,7 +2,6 @@ using Seltevel.Common;
 using Seltevel.ConnectAPI;
 using Seltevel.OtherAPIs;
 using Seltevel.ProjectsFeature;
-using Seltevel.ProjectSync;
 using Seltevel.Utils;
 using Fusion;
 using System;

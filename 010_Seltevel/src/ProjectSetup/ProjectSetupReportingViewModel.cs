@@ -10,8 +10,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
-using static Seltevel.ConnectAPI.ConnectDataInterface;
-using static Seltevel.ProjectsFeature.ProjectSettings.CommonSettings;
 using Seltevel.Properties;
 using System.Linq;
 

@@ -1,7 +1,5 @@
-using Seltevel.Attributes;
 using Seltevel.Common;
 using Seltevel.ConnectAPI;
-using Seltevel.InviteUsers;
 using Seltevel.Jobs;
 using Seltevel.OtherAPIs;
 using Seltevel.ProjectsFeature.ConnectAPI;
@@ -18,7 +16,6 @@ using Brimeto.Connect.Client;
 using Brimeto.Connect.Data;
 using Brimeto.Connect.Data.Models;
 using Brimeto.Connect.Data.Sync;
-using static Seltevel.ConnectAPI.ConnectDataInterface;
 
 /*
  * Project Setup Team Tab controller

@@ -6,6 +6,319 @@ namespace Seltevel.Jobs.JobXMLSchema
 {
     [Serializable]
     [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum angleDPs
+    {
+        [XmlEnum("0")]
+        Item0,
+        [XmlEnum("1")]
+        Item1,
+        [XmlEnum("2")]
+        Item2,
+        [XmlEnum("3")]
+        Item3,
+        [XmlEnum("4")]
+        Item4,
+        [XmlEnum("5")]
+        Item5,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum angleUnitsType
+    {
+        DecimalDegrees,
+        Gons,
+        Mils,
+        DMSDegrees,
+        QuadrantBearings,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum arcLayoutMethodType
+    {
+        TwoPointsAndRadius,
+        LengthAndRadius,
+        DeltaAngleAndRadius,
+        IntersectionPointAndTangents,
+        TwoPointsAndCenterPoint,
+        ThreePoints,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum arcSolutionParamOneMethodType
+    {
+        Radius,
+        DeltaAngle,
+        ArcLength,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum arcSolutionParamTwoMethodType
+    {
+        DeltaAngle,
+        ArcLength,
+        ChordLength,
+        Tangent,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum areaUnitsType
+    {
+        SquareMetres,
+        SquareFeet,
+        SquareUSSurveyFeet,
+        SquareYards,
+        SquareUSSurveyYards,
+        SquareMiles,
+        Acres,
+        Hectares,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum attributeType
+    {
+        Text,
+        Numeric,
+        Integer,
+        List,
+        Date,
+        Time,
+        File,
+        Photo,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum averagingType
+    {
+        Weighted,
+        Unweighted,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum azimuthFormatType
+    {
+        Azimuth,
+        QuadrantBearings,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum azimuthOriginAtType
+    {
+        Equator,
+        ProjectionCentre,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum azimuthType
+    {
+        GridAzimuth,
+        LocalAzimuth,
+        GeodeticAzimuth,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum booleanType
+    {
+        [XmlEnum("true")]
+        @true,
+        [XmlEnum("false")]
+        @false,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum calibDimensionType
+    {
+        TwoD,
+        ThreeD,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum calibrationMethodType
+    {
+        Automatic,
+        Manual,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum circularObjectMethodType
+    {
+        ThreePoints,
+        CenterAndRadius,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum classificationType
+    {
+        Normal,
+        Control,
+        Check,
+        Backsight,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum constOffsetAppliedType
+    {
+        Horizontal,
+        Vertical,
+        Both,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum constVertOffsetAppliedType
+    {
+        Vertical,
+        Perpendicular,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum coordOrderType
+    {
+        NorthEastElevation,
+        EastNorthElevation,
+        XYZ,
+        YXZ,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum datumType
+    {
+        Undefined,
+        NoDatum,
+        ThreeParameter,
+        SevenParameter,
+        GridDatum,
+        RTCMGrid,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum denmarkAreaType
+    {
+        NoProjection,
+        Jutland,
+        Zeeland,
+        Bornholm,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum deviceAxisOrientationType
+    {
+        Forward,
+        Backward,
+        Left,
+        Right,
+        Up,
+        Down,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum directionAlongLineType
+    {
+        Forward,
+        Backward,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum distUnitsType
+    {
+        Metres,
+        InternationalFeet,
+        USSurveyFeet,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum distanceDPsType
+    {
+        [XmlEnum("0")]
+        Item0,
+        [XmlEnum("1")]
+        Item1,
+        [XmlEnum("2")]
+        Item2,
+        [XmlEnum("3")]
+        Item3,
+        [XmlEnum("4")]
+        Item4,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum distanceDisplayType
+    {
+        GroundDistance,
+        GridDistance,
+        EllipsoidDistance,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum distanceType
+    {
+        Horizontal,
+        Slope,
+        Vertical,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    public enum faceType
+    {
+        Face1,
+        Face2,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    [XmlType(IncludeInSchema = false)]
+    public enum ItemsChoiceType
+    {
+        AlignmentDesign,
+        ArcDesign,
+        CatchPoint,
+        CatchPointTemplateReport,
+        CrossSectionReport,
+        DTMDeltas,
+        DTMDesign,
+        DeltasRelativeToDTM,
+        ElevationDesign,
+        ExtraPointDesignElevations,
+        GridDeltas,
+        LineDesign,
+        LinearDeltas,
+        Notes,
+        PointDesign,
+        PolarDeltas,
+        ReferenceAlignment,
+        RoadDesign,
+        SecondaryRoadDeltas,
+        SlopeDesign,
+        StakeoutElevationDesign,
+    }
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
     public enum gpsSurveyType
     {
         RealTime,

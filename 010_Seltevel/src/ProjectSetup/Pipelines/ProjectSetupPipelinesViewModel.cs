@@ -5,7 +5,6 @@ using Seltevel.ConnectAPI;
 using Seltevel.Jobs;
 using Seltevel.Jobs.JobXMLSchema;
 using Seltevel.OtherAPIs;
-using Seltevel.ProjectSetup.Pipelines.APIExtensions;
 using Seltevel.ProjectsFeature;
 using Seltevel.Utils;
 using Fusion;

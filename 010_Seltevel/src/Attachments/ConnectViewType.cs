@@ -1,0 +1,11 @@
+namespace Seltevel.Attachments
+{
+    /// <summary>
+    /// What a Connect folder view shows.
+    /// </summary>
+    public enum ConnectViewType
+    {
+        Folder,
+        FolderAndFiles
+    }
+}

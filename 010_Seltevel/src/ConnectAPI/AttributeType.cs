@@ -1,0 +1,11 @@
+namespace Seltevel.ConnectAPI
+{
+    /// <summary>
+    /// What a Connect attribute belongs to.
+    /// </summary>
+    public enum AttributeType
+    {
+        PROJECT,
+        TODO
+    }
+}
