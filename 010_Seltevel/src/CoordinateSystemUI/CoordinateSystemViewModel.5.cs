@@ -8,6 +8,7 @@ using Seltevel.Jobs.JobXMLSchema;
 using Fusion;
 using Brimeto.Coordinates.Model;
 using DatumType = Brimeto.Coordinates.Model.DatumType;
+using CoordinateSystem = Brimeto.Coordinates.Model.CoordinateSystem;
 
 namespace Seltevel.CoordinateSystemUI
 {

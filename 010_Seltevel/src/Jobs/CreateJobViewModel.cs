@@ -48,7 +48,7 @@ namespace Seltevel.Jobs
         private List<ConnectFiles> configurationFiles = new List<ConnectFiles>();
         public List<FileAttachment> RemovableFiles = new List<FileAttachment>();
 
-        private readonly IDictionary<long, List<long>> unlinks = new Dictionary<long, List<long>>();
+        private readonly Dictionary<long, List<long>> unlinks = new Dictionary<long, List<long>>();
 
         private readonly ICombinedDataGridSerializer cdgSerializer;
         private readonly IFileConflictResolver fileConflictResolver;

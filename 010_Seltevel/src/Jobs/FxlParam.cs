@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Fusion;
+using Seltevel.Attachments;
 
 namespace Seltevel.Jobs
 {

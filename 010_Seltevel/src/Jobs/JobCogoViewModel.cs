@@ -2,6 +2,7 @@ using Seltevel.Common;
 using Seltevel.ConnectAPI;
 using Seltevel.OtherAPIs;
 using Seltevel.Utils;
+using Fusion;
 using Fusion.Formatting;
 using System;
 using System.Collections.Generic;

@@ -29,7 +29,7 @@ namespace Seltevel.Jobs
         }
 
         public JobCoordinateSystemViewModel(IApplicationState applicationState, IAttributesClient attributesClient, ILocalJobConverterClient jobConverterClient, IRemoteJobConverterClient remoteJobConverterClient,
-            ILogger logger, IFileSynchronizer fileSync, ITodoSync todoSync, JobService.IJobServiceClient jobServiceClient, ICoordinatesApiClient coordinatesApiClient) : base(applicationState, attributesClient, jobConverterClient, remoteJobConverterClient, logger, fileSync, todoSync, jobServiceClient, coordinatesApiClient)
+            ILogger logger, IFileSynchronizer fileSync, ITodoSync todoSync, Common.JobService.IJobServiceClient jobServiceClient, ICoordinatesApiClient coordinatesApiClient) : base(applicationState, attributesClient, jobConverterClient, remoteJobConverterClient, logger, fileSync, todoSync, jobServiceClient, coordinatesApiClient)
         {
         }
 

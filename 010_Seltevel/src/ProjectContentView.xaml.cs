@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Seltevel
+{
+    public partial class ProjectContentView : UserControl
+    {
+        public ProjectContentView()
+        {
+            InitializeComponent();
+        }
+    }
+}
