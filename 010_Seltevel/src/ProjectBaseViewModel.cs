@@ -68,6 +68,15 @@ namespace Seltevel
 
         public Project CurrentProject { get => currentProject; set => SetValue(ref currentProject, value); }
 
+        // The other names the screens use for the application state and the log
+        protected IApplicationState applicationState => aos;
+        protected IApplicationState AppSettings => aos;
+        protected ILogger logger => aot;
+        protected ILogger Logger => aot;
+        protected ILogger log => aot;
+        protected ILogger ApplicationLog => aot;
+        protected ILogger Debug => aot;
+
         public bool IsAdminUser
         {
             get

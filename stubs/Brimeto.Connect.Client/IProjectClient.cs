@@ -16,6 +16,8 @@ namespace Brimeto.Connect.Client
         IMembersClient Members { get; }
 
         IGroupsClient Groups { get; }
+
+        Task<TOut> InvokeApiAsync<TIn, TOut>(string path, TIn body, HttpMethod method, Dictionary<string, string> parameters);
     }
 
     public interface IMembersClient

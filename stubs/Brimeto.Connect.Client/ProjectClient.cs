@@ -66,7 +66,7 @@ namespace Brimeto.Connect.Client
         {
             var folder = await OpenProjectAsync(HttpMethod.Get, "users").ConfigureAwait(false);
             return (folder.Read<List<JObject>>(PersonsPath) ?? new List<JObject>())
-                .Where(p => !((bool?)p["Deleted"] ?? false))
+                .Where(p => !IsDeleted(p))
                 .Select(p => p.ToObject<Person>())
                 .ToList();
         }
@@ -82,7 +82,7 @@ namespace Brimeto.Connect.Client
             var limit = license == null ? 5 : license.InvitesLimit ?? 0;
             return folder.Update<List<JObject>, Person>(PersonsPath, persons =>
             {
-                var active = persons.Where(p => !((bool?)p["Deleted"] ?? false)).ToList();
+                var active = persons.Where(p => !IsDeleted(p)).ToList();
                 if (active.Any(p => string.Equals((string)p["Email"], email, StringComparison.OrdinalIgnoreCase)))
                 {
                     throw new InvalidServiceOperationException("USER_ACTIVE_IN_PROJECT", $"{email} is a member of the project already.");
@@ -104,7 +104,7 @@ namespace Brimeto.Connect.Client
         public async Task RemoveAsync(string personIdentifier)
         {
             var folder = await OpenProjectAsync(HttpMethod.Delete, "users/" + personIdentifier).ConfigureAwait(false);
-            folder.Update<List<JObject>, bool>(PersonsPath, persons => ChangePerson(persons, personIdentifier, p => p["Deleted"] = true));
+            folder.Update<List<JObject>, bool>(PersonsPath, persons => ChangePerson(persons, personIdentifier, p => p["Deleted"] = DateTimeOffset.UtcNow));
         }
 
         public async Task SetRoleAsync(string personIdentifier, string role)
@@ -117,7 +117,7 @@ namespace Brimeto.Connect.Client
         {
             var folder = await OpenProjectAsync(HttpMethod.Get, "groups").ConfigureAwait(false);
             return new QueryResult<Group>((folder.Read<List<JObject>>(GroupsPath) ?? new List<JObject>())
-                .Where(g => !((bool?)g["Deleted"] ?? false))
+                .Where(g => !IsDeleted(g))
                 .Select(g => g.ToObject<Group>()));
         }
 
@@ -141,6 +141,11 @@ namespace Brimeto.Connect.Client
                 group["MemberIdentifiers"] = members;
                 return true;
             });
+        }
+
+        private static bool IsDeleted(JObject record)
+        {
+            return record["Deleted"] != null && record["Deleted"].Type != JTokenType.Null;
         }
 
         private static bool ChangePerson(List<JObject> persons, string personIdentifier, Action<JObject> change)

@@ -40,16 +40,18 @@ namespace Brimeto.Connect.Data
         }
 
         /// <summary>
-        /// Gets the files linked to or embedded in the todo.
+        /// Describes the files linked to or embedded in the todo.
         /// </summary>
-        public IEnumerable<T> GetTargets<T>(Todo todo) where T : LocalFile
+        public IEnumerable<EntityDescriptor> GetTargets<T>(Todo todo) where T : LocalFile
         {
             List<long> ids;
             lock (storage.Data)
             {
                 ids = storage.Data.Links.Where(l => l.TodoId == todo.Id && l.IsFile).Select(l => l.TargetId).ToList();
             }
-            return ids.Select(id => storage.Files.Get(id)).Where(f => f != null).OfType<T>().ToList();
+            return ids.Select(id => storage.Files.Get(id)).OfType<T>()
+                .Select(f => new EntityDescriptor { Id = f.Id, Name = f.Name, IsDeleted = f.IsDeleted || f.MarkedForRemoval })
+                .ToList();
         }
 
         public Task<LocalFile> EmbedFileAsync(Todo todo, string name, Stream content)

@@ -15,9 +15,12 @@ namespace Brimeto.Connect.Data
         {
         }
 
-        public Task PullAsync(IRemoteStorage remote)
+        /// <summary>
+        /// Brings the service's comments (or those of the given todo) into the store.
+        /// </summary>
+        public Task PullAsync(IRemoteStorage remote, Todo todo = null)
         {
-            return Task.Run(() => ((SyncClient)remote).PullComments());
+            return Task.Run(() => ((SyncClient)remote).PullComments(todo));
         }
 
         public Task PushAsync(IRemoteStorage remote, IEnumerable<long> only, Action<SynchronizationException> onError, CancellationToken cancellationToken)

@@ -13,12 +13,12 @@ namespace Brimeto.Connect.Data
         }
 
         /// <summary>
-        /// Gets the groups the person belongs to.
+        /// Gets the ids of the groups the person belongs to.
         /// </summary>
-        public IEnumerable<Group> WithMember(long personId)
+        public IEnumerable<long> WithMember(long personId)
         {
             var person = Storage.Persons.Get(personId);
-            return person == null ? Enumerable.Empty<Group>() : this.Where(g => g.MemberIdentifiers.Contains(person.Identifier)).ToList();
+            return person == null ? Enumerable.Empty<long>() : this.Where(g => g.MemberIdentifiers.Contains(person.Identifier)).Select(g => g.Id).ToList();
         }
     }
 }

@@ -17,6 +17,8 @@ namespace Brimeto.Connect.Data
 
         EntityState GetState(Entity entity);
 
+        EntityState GetState(long id);
+
         void SetProperty(Entity entity, string key, string value);
 
         bool TryGetProperty(Entity entity, string key, out string value);

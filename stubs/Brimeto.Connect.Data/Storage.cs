@@ -171,6 +171,11 @@ namespace Brimeto.Connect.Data
             }
         }
 
+        public bool TryGetProperty<T>(T entity, string key, out string value) where T : Entity
+        {
+            return TryGetProperty((Entity)entity, key, out value);
+        }
+
         public void RemoveProperty(Entity entity, string key)
         {
             lock (Data)

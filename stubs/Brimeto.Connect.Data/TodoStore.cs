@@ -22,19 +22,24 @@ namespace Brimeto.Connect.Data
             return Add(todo);
         }
 
-        public void Update(Todo todo)
+        public Todo Update(Todo todo)
         {
             todo.IsModified = true;
             todo.Modified = DateTimeOffset.UtcNow;
             Storage.Save();
+            return todo;
         }
 
         /// <summary>
-        /// Brings the service's todos (or the given one) into the store, with their attachments.
+        /// Brings the service's todos (or the given one) into the store, with their attachments; gives the given todo as pulled.
         /// </summary>
-        public Task PullAsync(IRemoteStorage remote, Todo todo = null)
+        public Task<Todo> PullAsync(IRemoteStorage remote, Todo todo = null)
         {
-            return Task.Run(() => ((SyncClient)remote).PullTodos(todo));
+            return Task.Run(() =>
+            {
+                ((SyncClient)remote).PullTodos(todo);
+                return todo == null ? null : Get(todo.Identifier);
+            });
         }
 
         /// <summary>

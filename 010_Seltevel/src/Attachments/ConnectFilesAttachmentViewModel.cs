@@ -210,7 +210,7 @@ namespace Seltevel.Attachments
                         if (!string.IsNullOrEmpty(identifier))
                         {
                             var file = storage.Files.Get(identifier);
-                            if (file != null && file.GetStatus() != LocalFileStatus.deleted)
+                            if (file != null && file.GetStatus() != LocalFileStatus.Deleted)
                             {
                                 attachments.Add(new FileAttachment(file));
                             }

@@ -156,7 +156,7 @@ namespace Seltevel.Jobs
 
                 Application.Current.Dispatcher.Invoke(new System.Action(() =>
                 {
-                    Window.Close(new ConnectFilesUI(connecttemp, false));
+                    Window.Close(new ConnectFilesUI(connecttemp, false, false, false));
                 }));
             }
         }

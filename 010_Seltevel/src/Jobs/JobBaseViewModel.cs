@@ -29,7 +29,7 @@ namespace Seltevel.Jobs
     public class JobBaseViewModel : ProjectBaseViewModel
     {
         public static readonly Length NullLength = new Length(double.NaN);
-        protected static readonly Angle NullAngle = new Angle(double.NaN);
+        public static readonly Angle NullAngle = new Angle(double.NaN);
         private IJobServiceClient jobServiceClient = null;
 
         protected JobQuantityFormatters formatters = new JobQuantityFormatters();

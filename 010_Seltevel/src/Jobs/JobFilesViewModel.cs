@@ -552,7 +552,7 @@ namespace Seltevel.Jobs
             this.fileConflictResolver.JobFileAttachmentSelector = JobFilesSelector;
             this.fileConflictResolver.ProjectFileAttachmentSelector = this.ProjectFilesSelector;
             
-            await this.fileConflictResolver.AddWithConflictResolution(fileAttachment, receivingAttachmentSelector, addConnectAttributes: false, controllerSync:false).ContinueWith(t =>
+            await this.fileConflictResolver.AddWithConflictResolution(fileAttachment, receivingAttachmentSelector).ContinueWith(t =>
              {
                  t.LogErrors(aot, "Problem adding attachment");
                  Dictionary<long, List<long>> tempShares = t.Result;

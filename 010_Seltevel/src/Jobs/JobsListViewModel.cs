@@ -471,7 +471,7 @@ namespace Seltevel.Jobs
                         using (var p = new Progress())
                         {
                             await AddOrUpdateAndTagFiles(p,
-                                files: new[]
+                                new[]
                                 {
                                     new TaggedFile
                                     {
@@ -481,7 +481,7 @@ namespace Seltevel.Jobs
                                     }
                                 },
                                 "Configuration",
-                                overwrite: false);
+                                false);
                         }
 
                         // Cleanup the temp file
@@ -616,7 +616,7 @@ namespace Seltevel.Jobs
                         Settings = new[] { new SettingsData { ConnectTag = SettingsData.ProjectReferenceFilesTag, MultiFile = true } }
                     }).ToArray(),
                     "Configuration",
-                    overwrite: false);
+                    false);
 
                 var addedRef = result.PushedFiles.Any(ff => ff.Name == attachment.LocalFile.Name);
 

@@ -271,7 +271,7 @@ namespace Seltevel.Jobs
                 {
                     t.LogErrors(Logger, "ReworkJobViewModel.Initialize fault");
                     IsBusy = false;
-                    this.RaisePropertyChanged(nameof(this.Initializing));
+                    this.RaisePropertyChanged(nameof(this.IsBusy));
                 });
             });
         }

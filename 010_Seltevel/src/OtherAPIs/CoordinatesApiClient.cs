@@ -132,7 +132,7 @@ namespace Seltevel.OtherAPIs
         public async Task<long> GetGeodataFileSizeAsync(string fileName)
         {
             using (var client = HttpClient())
-            using (var request = new HttpRequestMessage(HttpMethod.Head, Uri("geodata/" + Uri.EscapeDataString(fileName))))
+            using (var request = new HttpRequestMessage(HttpMethod.Head, Uri("geodata/" + System.Uri.EscapeDataString(fileName))))
             {
                 var response = await client.SendAsync(request).ConfigureAwait(false);
                 return response.IsSuccessStatusCode ? response.Content.Headers.ContentLength ?? 0 : 0;
@@ -142,7 +142,7 @@ namespace Seltevel.OtherAPIs
         public async Task DownloadGeodataFileAsync(string fileName, string localPath, DateTime? localFileTime = null)
         {
             using (var client = HttpClient())
-            using (var request = new HttpRequestMessage(HttpMethod.Get, Uri("geodata/" + Uri.EscapeDataString(fileName))))
+            using (var request = new HttpRequestMessage(HttpMethod.Get, Uri("geodata/" + System.Uri.EscapeDataString(fileName))))
             {
                 if (localFileTime.HasValue)
                 {
@@ -188,7 +188,7 @@ namespace Seltevel.OtherAPIs
             var parameters = new List<string>();
             if (!string.IsNullOrEmpty(searchText))
             {
-                parameters.Add("search=" + Uri.EscapeDataString(searchText));
+                parameters.Add("search=" + System.Uri.EscapeDataString(searchText));
             }
             if (latitude.HasValue && longitude.HasValue)
             {

@@ -7,12 +7,12 @@ namespace Seltevel.Utils
     /// </summary>
     public static class InvariantCulture
     {
-        public static double ParseDouble(string text)
+        public static double ParseDouble(this string text)
         {
             return double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
-        public static bool TryParseDouble(string text, out double value)
+        public static bool TryParseDouble(this string text, out double value)
         {
             return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
         }

@@ -117,7 +117,7 @@ namespace Seltevel.ProjectsFeature.ConnectAPI
                 {
                     await storage.Persons.PullAsync(remote).ConfigureAwait(false);
                     var user = storage.Persons.Get(storage.CurrentUserIdentifier);
-                    if (user == null || user.Deleted)
+                    if (user == null || user.Deleted != null)
                     {
                         state = ProjectState.UserRemoved;
                     }

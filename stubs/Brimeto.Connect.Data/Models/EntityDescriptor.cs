@@ -9,5 +9,7 @@ namespace Brimeto.Connect.Data.Models
         public long Id { get; set; }
 
         public string Name { get; set; }
+
+        public bool IsDeleted { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace Brimeto.Connect.Data.Models
     {
         public string Name { get; set; }
 
-        public bool Deleted { get; set; }
+        public System.DateTimeOffset? Deleted { get; set; }
 
         public List<string> MemberIdentifiers { get; set; } = new List<string>();
     }

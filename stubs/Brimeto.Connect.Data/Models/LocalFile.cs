@@ -78,6 +78,9 @@ namespace Brimeto.Connect.Data.Models
         public LocalFile ParentFolder => ParentId.HasValue ? Storage.Files.Get(ParentId.Value) : null;
 
         [JsonIgnore]
+        public LocalFile Parent => ParentFolder;
+
+        [JsonIgnore]
         public IEnumerable<LocalFile> Children => Storage.Files.Where(f => f.ParentId == Id).ToList();
 
         [JsonIgnore]

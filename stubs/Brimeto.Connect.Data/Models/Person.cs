@@ -20,7 +20,7 @@ namespace Brimeto.Connect.Data.Models
 
         public string ThumbnailUrl { get; set; }
 
-        public bool Deleted { get; set; }
+        public System.DateTimeOffset? Deleted { get; set; }
 
         public IDictionary<string, JToken> Properties { get; set; } = new Dictionary<string, JToken>();
     }

@@ -4,5 +4,7 @@ namespace Brimeto.Connect.Data.Models
     public class ProjectSettings
     {
         public bool TodosAreRestricted { get; set; }
+
+        public bool InvitesAreRestricted { get; set; }
     }
 }

@@ -73,6 +73,8 @@ namespace Brimeto.Connect.Data.Sync
         public DateTimeOffset Created { get; set; }
         public DateTimeOffset Modified { get; set; }
         public bool TodosAreRestricted { get; set; }
+
+        public bool InvitesAreRestricted { get; set; }
         public bool IsDeleted { get; set; }
     }
 }

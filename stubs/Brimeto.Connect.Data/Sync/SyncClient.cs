@@ -77,6 +77,7 @@ namespace Brimeto.Connect.Data.Sync
                 project.Modified = remote.Modified;
                 project.Statistics.Updated = remote.Modified;
                 project.Settings.TodosAreRestricted = remote.TodosAreRestricted;
+                project.Settings.InvitesAreRestricted = remote.InvitesAreRestricted;
                 project.CreatedBy = storage.Persons.Get(remote.CreatedBy) ?? project.CreatedBy;
             }
             storage.Save();
@@ -105,6 +106,7 @@ namespace Brimeto.Connect.Data.Sync
                 remote.LicenseIdentifier = project.LicenseIdentifier;
                 remote.AccessLevel = project.AccessLevel;
                 remote.TodosAreRestricted = project.Settings.TodosAreRestricted;
+                remote.InvitesAreRestricted = project.Settings.InvitesAreRestricted;
                 remote.Modified = DateTimeOffset.UtcNow;
                 return true;
             });
@@ -288,7 +290,7 @@ namespace Brimeto.Connect.Data.Sync
 
                 if (remote == null)
                 {
-                    remote = new RemoteFile { Identifier = file.Identifier ?? Guid.NewGuid().ToString(), Type = file.Type };
+                    remote = new RemoteFile { Identifier = file.Identifier ?? NewIdentifier(), Type = file.Type };
                     files.Add(remote);
                 }
 
@@ -375,8 +377,8 @@ namespace Brimeto.Connect.Data.Sync
             foreach (var todo in storage.Todos.Where(t => (t.Identifier == null || t.IsModified) && (only == null || only.Contains(t.Id))).ToList())
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                todo.Identifier = todo.Identifier ?? Guid.NewGuid().ToString();
-                var attachments = storage.Attachments.GetTargets<LocalFile>(todo).ToList();
+                todo.Identifier = todo.Identifier ?? NewIdentifier();
+                var attachments = storage.Attachments.GetTargets<LocalFile>(todo).Select(d => storage.Files.Get(d.Id)).ToList();
                 foreach (var file in attachments.Where(f => f.Identifier == null || f.IsModified || f.ContentChanged))
                 {
                     PushFile(file, null, cancellationToken);
@@ -409,10 +411,10 @@ namespace Brimeto.Connect.Data.Sync
             storage.Save();
         }
 
-        internal void PullComments()
+        internal void PullComments(Todo only)
         {
             EnsureProject();
-            foreach (var remote in folder.Read<List<RemoteComment>>(CommentsPath) ?? new List<RemoteComment>())
+            foreach (var remote in (folder.Read<List<RemoteComment>>(CommentsPath) ?? new List<RemoteComment>()).Where(c => only == null || c.TodoIdentifier == only.Identifier))
             {
                 var comment = storage.Comments.Get(remote.Identifier) ?? storage.Comments.Add(new Comment { Identifier = remote.Identifier });
                 comment.TodoIdentifier = remote.TodoIdentifier;
@@ -428,7 +430,7 @@ namespace Brimeto.Connect.Data.Sync
             foreach (var comment in storage.Comments.Where(c => (c.Identifier == null || c.IsModified) && (only == null || only.Contains(c.Id))).ToList())
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                comment.Identifier = comment.Identifier ?? Guid.NewGuid().ToString();
+                comment.Identifier = comment.Identifier ?? NewIdentifier();
                 folder.Update<List<RemoteComment>, bool>(CommentsPath, comments =>
                 {
                     comments.RemoveAll(c => c.Identifier == comment.Identifier);
@@ -438,6 +440,14 @@ namespace Brimeto.Connect.Data.Sync
                 comment.IsModified = false;
             }
             storage.Save();
+        }
+
+        /// <summary>
+        /// Makes a service identifier; it is not in the GUID form the program takes for an identifier the service has not given yet.
+        /// </summary>
+        private static string NewIdentifier()
+        {
+            return Convert.ToBase64String(Guid.NewGuid().ToByteArray()).TrimEnd('=').Replace('+', '-').Replace('/', '_');
         }
 
         private static InvalidServiceOperationException ProjectDeleted()

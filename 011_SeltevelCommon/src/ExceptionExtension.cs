@@ -3,7 +3,7 @@ namespace Seltevel.Common
     using System;
     using Brimeto.Connect.Client;
 
-    public static class ExceptionExtensions
+    public static class ExceptionExtension
     {
         private const string ProjectDeleted = "PROJECT_DELETED";
 
