@@ -5,12 +5,14 @@ namespace FenraLor.Pipelines.API
         GroundPoint,
         Surface,
         Alignment,
+        ComputeCoverLine2 = GroundPoint,
     }
 
     public enum CorridorLimits
     {
         LeftRightOffsets,
         Polygon,
+        FromAllCorridors = LeftRightOffsets,
     }
 
     public enum DisplayColors
@@ -32,6 +34,7 @@ namespace FenraLor.Pipelines.API
     {
         FileOrder,
         SequenceOrder,
+        JointIdAscending = SequenceOrder,
     }
 
     public enum MappingIDGeneration
@@ -39,11 +42,16 @@ namespace FenraLor.Pipelines.API
         None,
         SequenceIncreasing,
         SequenceDecreasing,
+        Increasing = SequenceIncreasing,
+        Decreasing = SequenceDecreasing,
+        _1YYMM_Based = SequenceIncreasing,
     }
 
     public enum MinimumCoverDefinitionMethod
     {
         FixedDepth,
         CsvFile,
+        UseLegalDefinition = FixedDepth,
+        CodeBased = CsvFile,
     }
 }

@@ -37,6 +37,10 @@ namespace Fusion
 
         public override string ToString() => Metres + " m";
 
+        public static bool operator <(Length left, Length right) => left.Metres < right.Metres;
+
+        public static bool operator >(Length left, Length right) => left.Metres > right.Metres;
+
         private static double MetresPer(LengthUnit unit)
         {
             switch (unit)

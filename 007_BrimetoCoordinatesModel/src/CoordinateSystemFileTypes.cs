@@ -50,6 +50,18 @@ namespace Brimeto.Coordinates.Model
 		/// <summary>
 		/// Snake grid
 		/// </summary>
-		ZoneSnakeGrid = 10
+		ZoneSnakeGrid = 10,
+
+		// The names other versions of the model give these files
+		GeoidFileName = Geoid,
+		LatitudeShiftGridFileName = DatumGridLatitudeShiftGrid,
+		LongitudeShiftGridFileName = DatumGridLongitudeShiftGrid,
+		HeightShiftGridFileName = DatumGridHeightShiftGrid,
+		RtdFileName = Rtd,
+		ZoneNorthGridFileName = ZoneNorthGrid,
+		ZoneEastGridFileName = ZoneEastGrid,
+		ZoneGridFileName = ZoneGrid,
+		ZoneShiftGridFileName = ZoneShiftGrid,
+		ZoneSnakeGridFileName = ZoneSnakeGrid
 	}
 }

@@ -38,6 +38,24 @@ namespace Brimeto.Coordinates.Model
 		/// <summary>
 		/// Datum defintion built from corrections file (RTCM format)
 		/// </summary>
-		RtcmDatum = 5
+		RtcmDatum = 5,
+
+		// The names other versions of the model give these types
+		None = Unknown,
+		NoDatum = Unknown,
+		NoSelection = Unknown,
+		Unset = Unknown,
+		WGS1984 = Wgs84,
+		NoShift = Wgs84,
+		ThreeParameter = Molodensky,
+		Grid = GridDatum,
+		Local = GridDatum,
+		Transformation = GridDatum,
+		RTCM = RtcmDatum,
+		RTCM3030 = RtcmDatum,
+
+		// Types only other versions of the model have
+		Three = 6,
+		Five = 7
 	}
 }

@@ -5,6 +5,9 @@ namespace Brimeto.Coordinates.Model
         ReferenceGlobal = 0,
         Local = 1,
         Itrf08 = 2,
-        UncalibratedLocal = 3
+        UncalibratedLocal = 3,
+
+        // The name other versions of the model give this type
+        Projection = Local
     }
 }

@@ -5,6 +5,12 @@ namespace Brimeto.Coordinates.Model
 		AzimuthUnknown = -1,
 		AzimuthAtCentreOfProjection = 0,
 		AzimuthAtEquator = 1,
-		AzimuthBetweenTwoPoints = 2
+		AzimuthBetweenTwoPoints = 2,
+
+		// The names other versions of the model give these types
+		None = AzimuthUnknown,
+		GridAzimuth = AzimuthAtCentreOfProjection,
+		Grid = AzimuthAtCentreOfProjection,
+		GeodeticAzimuth = AzimuthAtEquator
 	}
 }

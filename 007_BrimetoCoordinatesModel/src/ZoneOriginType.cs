@@ -7,6 +7,11 @@ namespace Brimeto.Coordinates.Model
     {
         OriginUnknown = -1,
         OriginAtEquator = 0,
-        OriginAtCentreOfProjection = 1
+        OriginAtCentreOfProjection = 1,
+
+        // The names other versions of the model give these types
+        Equator = OriginAtEquator,
+        CenterOfProjection = OriginAtCentreOfProjection,
+        Centre = OriginAtCentreOfProjection
     }
 }

@@ -71,6 +71,7 @@ namespace Seltevel
         // The other names the screens use for the application state and the log
         protected IApplicationState applicationState => aos;
         protected IApplicationState AppSettings => aos;
+        protected IApplicationState ApplicationState => aos;
         protected ILogger logger => aot;
         protected ILogger Logger => aot;
         protected ILogger log => aot;

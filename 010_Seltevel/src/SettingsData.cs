@@ -16,6 +16,7 @@ namespace Seltevel
         public const string ProjectReferenceFilesTag = "Seltevel.ProjectReferenceFiles";
         public const string FeatureCodeLibrary = "Seltevel.FeatureCodeLibrary";
         public const string PipelinesReferenceFilesTag = "Seltevel.PipelinesReferenceFiles";
+        public const string Pipelines = "Seltevel.Pipelines";
         public const string WebMapService = "Seltevel.WebMapService";
         public const string CoordinateSystemFileTag = "Seltevel.CoordinateSystemFile";
         public const string JobTemplateFileTag = "Seltevel.JobTemplateFile";

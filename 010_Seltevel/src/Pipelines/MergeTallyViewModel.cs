@@ -49,6 +49,7 @@ using System.Configuration;
 using Brimeto.Connect.Client;
 
 using Seltevel.OtherAPIs;
+using Constants = Seltevel.ProjectsFeature.Constants;
 using FenraLor.Pipelines.API;
 using Seltevel.Pipelines;
 

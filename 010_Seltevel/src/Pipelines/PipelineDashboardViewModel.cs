@@ -32,6 +32,8 @@ using Seltevel.Properties;
 using Seltevel.Utils;
 using FenraLor.Pipelines.API;
 using Seltevel.Common.Analytics;
+using Constants = Seltevel.ProjectsFeature.Constants;
+using Environment = System.Environment;
 
 namespace Seltevel.Pipelines
 {
@@ -1549,7 +1551,7 @@ namespace Seltevel.Pipelines
 
                             if (t.IsFaulted == true)
                             {
-                                Application.Current.Dispatcher.Invoke(()=> Host.UI.ShowMessageDialog("Report generation failed", alertLevel: "Geometry.Alert", buttonLabels: new string[] { "TC.Common.Close" }));
+                                Application.Current.Dispatcher.Invoke(()=> Host.UI.ShowMessageDialog("Report generation failed", icon: "Geometry.Alert", buttons: new string[] { "TC.Common.Close" }));
                                 return;
                             }
 

@@ -399,7 +399,7 @@ namespace Seltevel.Pipelines
 				if (files.Any())
 				{
 					// store file attributes
-					using (var p = new Progress()) { await AddOrUpdateAndTagFiles(p, files, "Pipelines/Primary Tally Files", publishMasterFiles: true); }
+					using (var p = new Progress()) { await AddOrUpdateAndTagFiles(p, files, "Pipelines/Primary Tally Files"); }
 
 					// remove temp files (created on client specifically for this action)
 					if (File.Exists(dfnPath)) File.Delete(dfnPath);

@@ -54,7 +54,7 @@ namespace Seltevel.UserControls
 
         private void SetFile(string filePath)
         {
-            ViewParam.ChangeFile(filePath);
+            ViewParam.RaiseFileChanged(filePath);
             RaisePropertyChanged(nameof(FileName), nameof(HasFile));
         }
     }

@@ -18,7 +18,7 @@ namespace Seltevel.UserControls
 
         public event Action<string> FileChanged;
 
-        public void ChangeFile(string filePath)
+        public void RaiseFileChanged(string filePath)
         {
             FilePath = filePath;
             FileChanged?.Invoke(filePath);
