@@ -28,6 +28,12 @@ namespace Fusion
 
         public override string ToString() => Radians + " rad";
 
+        public static Angle operator -(Angle angle) => new Angle(-angle.Radians);
+
+        public static bool operator <(Angle left, Angle right) => left.Radians < right.Radians;
+
+        public static bool operator >(Angle left, Angle right) => left.Radians > right.Radians;
+
         private static double PerRadian(AngleUnit unit)
         {
             switch (unit)

@@ -30,6 +30,11 @@ namespace Fusion
             return true;
         }
 
+        protected bool SetValue<T>(ref T field, T value, Expression<Func<object>> property)
+        {
+            return SetValue(ref field, value, PropertyName(property));
+        }
+
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

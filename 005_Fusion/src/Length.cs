@@ -37,6 +37,8 @@ namespace Fusion
 
         public override string ToString() => Metres + " m";
 
+        public static Length operator -(Length length) => new Length(-length.Metres);
+
         public static bool operator <(Length left, Length right) => left.Metres < right.Metres;
 
         public static bool operator >(Length left, Length right) => left.Metres > right.Metres;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Brimeto.Coordinates.Model
 {
@@ -9,6 +10,19 @@ namespace Brimeto.Coordinates.Model
 
         }
         protected static readonly double MISSING_VALUE = -9.99e+27;
+
+        /// <summary>
+        /// Takes the extents and area the library gives this datum when it has none of its own.
+        /// </summary>
+        public void PopulateReference(IEnumerable<DatumX> library)
+        {
+            var reference = library?.FirstOrDefault(d => d.DatumSystemId == DatumSystemId);
+            if (reference != null)
+            {
+                Extents = Extents ?? reference.Extents;
+                Area = Area ?? reference.Area;
+            }
+        }
         /// <summary>
         /// Gets or sets the ellipse name
         /// </summary>

@@ -25,6 +25,14 @@ namespace Brimeto.Coordinates.Model
         /// </summary>
         public Extents Extents { get; set; }
         /// <summary>
+        /// Gets or sets whether the datum's transformation corrects horizontal positions
+        /// </summary>
+        public bool m_bSupports2DCorrections { get; set; }
+        /// <summary>
+        /// Gets or sets whether the datum's transformation corrects heights as well
+        /// </summary>
+        public bool m_bSupports3DCorrections { get; set; }
+        /// <summary>
         /// Object with a copy of the link to the data member to support this interface
         /// </summary>
         /// <returns>A new instance of the DatumX</returns>

@@ -42,6 +42,18 @@ namespace Brimeto.Coordinates.Model
         /// Gets or sets the geoid extents
         /// </summary>
         public Extents Extents { get; set; }
+        /// <summary>
+        /// Gets the geoid's identifier: its internal name
+        /// </summary>
+        public string Identifier => GeoidInternalName ?? string.Empty;
+
+        /// <summary>
+        /// Gets the geoid of a coordinate system, or this geoid when the system has none
+        /// </summary>
+        public GeoidX For(CoordinateSystem coordinateSystem)
+        {
+            return coordinateSystem?.GeoidInfo ?? this;
+        }
 
         /// <summary>
         /// Object with a copy of the link to the data member to support this interface

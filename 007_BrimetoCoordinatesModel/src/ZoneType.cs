@@ -72,6 +72,7 @@ namespace Brimeto.Coordinates.Model
 		ProjectionGrid = GridZone,
 		Snake = SnakeGrid,
 		Local = Site,
+		Global = Unknown,
 
 		// Types only other versions of the model have
 		Angular = 23,

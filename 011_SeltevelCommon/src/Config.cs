@@ -26,6 +26,11 @@ namespace Seltevel.Common
 
         public static string CurrentVersion => Setting(nameof(CurrentVersion));
 
+        /// <summary>
+        /// Gets the feed that announces the program's updates.
+        /// </summary>
+        public static string UpdateFeed => Setting(nameof(UpdateFeed));
+
         public static string AnalyticsServiceURL => Setting(nameof(AnalyticsServiceURL));
 
         public static string AnalyticsAPIKey => Setting(nameof(AnalyticsAPIKey));

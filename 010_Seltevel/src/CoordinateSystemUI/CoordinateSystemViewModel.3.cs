@@ -165,7 +165,7 @@ namespace Seltevel.CoordinateSystemUI
                     }
                 }
 
-                return Zones?.Single(zz => zz.ZoneSystemId == (ZoneInfo?.ZoneType == ZoneType.Global ? (int)KnownZoneSystemId.GlobalSurfaceCoordinates : (int)KnownZoneSystemId.GlobalGeocentricCoordinates));
+                return Zones?.Single(zz => zz.ZoneSystemId == (ZoneInfo?.ZoneType == Brimeto.Coordinates.Model.ZoneType.Global ? (int)KnownZoneSystemId.GlobalSurfaceCoordinates : (int)KnownZoneSystemId.GlobalGeocentricCoordinates));
             }
             set
             {

@@ -164,7 +164,7 @@ namespace Seltevel.CoordinateSystemUI
                     DatumInfo.DatumSystemId = crossCheckedDatums.Count() == 1 ? crossCheckedDatums.First().DatumSystemId : -1;
 
                 SuggestedDatums = crossCheckedDatums.Union(SuggestedDatums).Distinct().ToArray();
-                if (!doSearch) DatumInfo = SuggestedDatum = SuggestedDatums.FirstOrDefault();
+                if (!doSearch) DatumInfo = (SuggestedDatum = SuggestedDatums.FirstOrDefault()) as DatumInfo;
 
                 var geoid = results.Select(GeoidInfo.For).FirstOrDefault(gg => Zones.Select(zz => zz.DefaultGeoidSystemId).Contains(gg.GeoidSystemId));
                 SuggestedGeoids = Geoids.Where(dd => Zones.Select(zz => zz.DefaultGeoidSystemId).Contains(dd.GeoidSystemId)).OrderBy(dd => library.GreatCircleDistance(geoid, dd)).ToArray();

@@ -125,7 +125,7 @@ namespace Seltevel.CoordinateSystemUI
 
         public CoordinateSystemViewModel()
         {
-            zoneInfo = new ZoneInfo { CanRectify = true, AzimuthType = ZoneAzimuthType.None, OriginNorth = 23.34 };
+            zoneInfo = new ZoneInfo { CanRectify = true, AzimuthType = Brimeto.Coordinates.Model.ZoneAzimuthType.None, OriginNorth = 23.34 };
             MapSituation = new MapSituation();
         }
 

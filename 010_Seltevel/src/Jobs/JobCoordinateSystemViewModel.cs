@@ -1325,27 +1325,12 @@ namespace Seltevel.Jobs
 
         private void Validate(double value, double min, double max)
         {
-            if (value < min || value > max)
-            {
-                throw new ArgumentException(string.Format("Please enter a valid value in the range {0}..{1}", min, max));
-            }
+            CoordinateSystemHelper.Validate(value, min, max);
         }
 
         private void Validate(Length value, Length min, Length max, IQuantityFormatter formatter)
         {
-            if (Length.IsNaN(value))
-            {
-                return;
-            }
-
-            if (value.To(LengthUnit.Meter) < min.To(LengthUnit.Meter) || value.To(LengthUnit.Meter) > max.To(LengthUnit.Meter))
-            {
-                string sMin = formatter.ToString(min, this.HeightSymbols);
-                string sMax = formatter.ToString(max, this.HeightSymbols);
-
-                throw new ArgumentException(
-                    "Please enter a valid value in the range " + sMin + ".." + sMax);
-            }
+            CoordinateSystemHelper.Validate(value, min, max, formatter, this.HeightSymbols);
         }
     }
 }
