@@ -393,7 +393,7 @@ namespace Seltevel
 
 		private void Notify_Download(string downloadInfo)
 		{
-			App_SafeNotify(Properties.Resources.Main, downloadInfo, ToolTipIcon.Info);
+			App_SafeNotify(Seltevel.Properties.Resources.Main, downloadInfo, ToolTipIcon.Info);
 		}
 
 		protected override IEnumerable<Feature> LoadFeatures()
@@ -448,17 +448,17 @@ namespace Seltevel
 
 				notifyIcon = new NotifyIcon
 				{
-					Icon = Properties.Resources.Main,
+					Icon = Seltevel.Properties.Resources.Main,
 					Visible = true
 				};
-				notifyIcon.BalloonTipTitle = Properties.Resources.ApplicationName;
-				notifyIcon.Text = Properties.Resources.ApplicationName;
+				notifyIcon.BalloonTipTitle = Seltevel.Properties.Resources.ApplicationName;
+				notifyIcon.Text = Seltevel.Properties.Resources.ApplicationName;
 				notifyIcon.ContextMenu = new ContextMenu(new[] {
-								new MenuItem(Properties.Resources.Menu_Settings, (s, e) => { ((MainWindowViewModel)Application.Current.MainWindow.DataContext).ShowSettings(null);  }),
-								new MenuItem(Properties.Resources.Menu_Help, (s, e) => { ((MainWindowViewModel)Application.Current.MainWindow.DataContext).ShowHelp(null);  }),
-								new MenuItem(Properties.Resources.Menu_About, (s, e) => { Host.UI.ShowDialog("Seltevel.AppAboutView"); }),
+								new MenuItem(Seltevel.Properties.Resources.Menu_Settings, (s, e) => { ((MainWindowViewModel)Application.Current.MainWindow.DataContext).ShowSettings(null);  }),
+								new MenuItem(Seltevel.Properties.Resources.Menu_Help, (s, e) => { ((MainWindowViewModel)Application.Current.MainWindow.DataContext).ShowHelp(null);  }),
+								new MenuItem(Seltevel.Properties.Resources.Menu_About, (s, e) => { Host.UI.ShowDialog("Seltevel.AppAboutView"); }),
 								new MenuItem("-"),
-								new MenuItem(Properties.Resources.Menu_Exit, async (s, e) => { CanExit = true; await Host.Invoke<HandleDoRemember>(m => m()); Application.Current.Shutdown(); })
+								new MenuItem(Seltevel.Properties.Resources.Menu_Exit, async (s, e) => { CanExit = true; await Host.Invoke<HandleDoRemember>(m => m()); Application.Current.Shutdown(); })
 							});
 
 				notifyIcon.MouseClick += (s, e) =>
@@ -563,6 +563,7 @@ namespace Seltevel
 				.AsImplementedInterfaces()
 				.SingleInstance();
 
+			builder.RegisterInstance(authenticationContext);
 			builder.RegisterType<ConnectClientRetryHandler>();
 			builder.RegisterType<BrimetoMapsTileLayer>();
 			builder.RegisterType<IPCServiceHost>().As<IIPCServiceHost>().SingleInstance();

@@ -47,6 +47,16 @@ namespace Seltevel.Common
 
         public static string EmailAPI => Setting(nameof(EmailAPI));
 
+        /// <summary>
+        /// Gets the address the feedback window writes to.
+        /// </summary>
+        public static string FeedbackEmail => Setting(nameof(FeedbackEmail));
+
+        /// <summary>
+        /// Gets the online help, where the help topics are pages.
+        /// </summary>
+        public static string OnlineHelp => Setting(nameof(OnlineHelp));
+
         public static string GeoIPAPI => Setting(nameof(GeoIPAPI));
 
         public static string DriveViewerAPI => Setting(nameof(DriveViewerAPI));

@@ -21,6 +21,14 @@ namespace Brimeto.Identity
             }
         }
 
+        public void Clear()
+        {
+            lock (items)
+            {
+                items.Clear();
+            }
+        }
+
         internal void Replace(AuthenticationResult previous, AuthenticationResult next)
         {
             lock (items)

@@ -6,5 +6,7 @@ namespace Fusion.Formatting
     public interface IQuantityFormatter
     {
         string ToString(object value, UnitSymbols symbols);
+
+        bool TryParse(string text, UnitSymbols symbols, out object value);
     }
 }

@@ -41,6 +41,13 @@ namespace Fusion.Formatting
             return this.ToString((T)value, symbols);
         }
 
+        bool IQuantityFormatter.TryParse(string text, UnitSymbols symbols, out object value)
+        {
+            var parsed = this.TryParse(text, symbols, out T quantity);
+            value = quantity;
+            return parsed;
+        }
+
         /// <summary>
         /// Reads a number written with either a decimal point or a decimal comma.
         /// </summary>

@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace Seltevel
+{
+    public partial class AutoUpgradeWindowView : Window
+    {
+        public AutoUpgradeWindowView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Seltevel
+{
+    public partial class EulaView : UserControl
+    {
+        public EulaView()
+        {
+            InitializeComponent();
+        }
+    }
+}
