@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Brimeto.Connect.Data;
+using Brimeto.Connect.Data.Models;
+using Fusion;
+using Seltevel.Common;
+using Seltevel.ConnectAPI;
+using Seltevel.ProjectsFeature.ConnectAPI;
+using Seltevel.TBC_IPC;
+using SeltevelInterfaces;
+using Xunit;
+
+namespace Seltevel.Tests
+{
+    public class ConnectSyncTests
+    {
+        [Fact]
+        public async Task AFileAndATodoPushedOnOneComputerArePulledOnAnother()
+        {
+            using (var service = new ConnectService())
+            {
+                var laptop = service.User("laptop");
+                laptop.CurrentProjectPath = service.CreateLocalProject(laptop, "Bridge");
+                await new ProjectSynchronizer(new TraceLogger(), laptop, service.Client).PushProjectAsync(service.Host(laptop), laptop.CurrentProjectPath, CancellationToken.None);
+                long fileId;
+                using (var storage = new Storage(laptop.CurrentProjectPath))
+                {
+                    var source = Path.Combine(laptop.AppDataFolder, "codes.fxl");
+                    File.WriteAllText(source, "<FXL/>");
+                    fileId = (await storage.Files.RootFolder.AddFolder("Configuration").AddFileAsync(source, "codes.fxl")).Id;
+                    storage.Todos.Insert(new Todo { Title = "Stake out the piers", Status = "NEW" });
+                }
+                IFileSynchronizer laptopFiles = new FileSynchronizer(laptop, new TraceLogger(), service.Client);
+                Assert.True(await laptopFiles.PushAsync(service.Host(laptop), fileId, new Progress()));
+                await ((ITodoSync)new TodoSync(laptop, new TraceLogger(), service.Client, laptopFiles)).PushAsync(service.Host(laptop));
+
+                var desktop = service.User("desktop");
+                var host = service.Host(desktop);
+                var projects = new ProjectSynchronizer(new TraceLogger(), desktop, service.Client);
+                await projects.SyncProjectsAsync(host, true, CancellationToken.None);
+                desktop.CurrentProjectPath = Path.Combine(desktop.ConnectStoreFolder, Path.GetFileName(laptop.CurrentProjectPath));
+                IFileSynchronizer desktopFiles = new FileSynchronizer(desktop, new TraceLogger(), service.Client);
+                await desktopFiles.PullAsync(host);
+                await new TodoSync(desktop, new TraceLogger(), service.Client, desktopFiles).PullAsync(host);
+
+                using (var storage = new Storage(desktop.CurrentProjectPath))
+                {
+                    var codes = storage.Files.Single(f => f.Name == "codes.fxl");
+                    await desktopFiles.PullContentAsync(host, codes.Id, new Progress());
+                    Assert.Equal("<FXL/>", File.ReadAllText(codes.GetContentPath()));
+                    Assert.Equal("Stake out the piers", storage.Todos.Single().Title);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheTbcLinkRegistersClientsPassesMetadataAndFilesOnAndFollowsTheSignIn()
+        {
+            var state = new ApplicationState();
+            var ipc = new IPCService(new TraceLogger(), state);
+            ClientInfo connected = null;
+            Guid? metadataFrom = null;
+            ipc.OnClientConnect += e => connected = e.ClientInfo;
+            ipc.OnMetadataReceived += (client, metadata) => metadataFrom = client;
+            ipc.OnRequestIncomingData += e => e.Files = new[] { new SelteVelFile(@"C:\\Data\\survey.job", "survey", Guid.Empty, false) };
+
+            var id = ipc.RegisterClient("TBC");
+            ipc.SetMetadataFromClient(id, new SelteVelMetaData());
+
+            Assert.Equal(id, connected.ClientId);
+            Assert.Equal("TBC", connected.ClientName);
+            Assert.Equal(id, metadataFrom);
+            Assert.True(ipc.HasIncomingData());
+            Assert.Equal("survey", ipc.GetIncomingFiles().Single().SelectionName);
+            Assert.False(ipc.IsConnected());
+            state.TIDAuthToken = "token";
+            Assert.True(ipc.IsConnected());
+        }
+    }
+}
