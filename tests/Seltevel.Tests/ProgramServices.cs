@@ -21,6 +21,7 @@ namespace Seltevel.Tests
         {
             Connect = connect ?? new ConnectService();
             State = Connect.User(computer);
+            State.JobConverterFolder = System.IO.Path.Combine(State.AppDataFolder, "JobConverter");
             Host = Connect.Host(State);
 
             var builder = new ContainerBuilder();

@@ -501,7 +501,7 @@ namespace Seltevel.Jobs
                 if (parameter is JobListItem item)
                 {
                     dynamic result = Host.UI.ShowDialog("Seltevel.CloneJob", item.Job.Status);
-                    string jobName = result.Name;
+                    string jobName = result.JobName;
                     if (!string.IsNullOrEmpty(jobName))
                     {
                         using (App.Busy())
