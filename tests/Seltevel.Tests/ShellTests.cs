@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Brimeto.Connect.Client.Models;
+using Brimeto.Identity;
+using Seltevel.Common;
+using Seltevel.ProjectsSync;
+using Xunit;
+
+namespace Seltevel.Tests
+{
+    public class ShellTests
+    {
+        [Fact]
+        public void TheCombinedDatumGridHoldsEachNodesShiftsAndTheEllipsoid()
+        {
+            using (var folder = new TestFolder())
+            {
+                const string extent = "-44 171 -43 172 2 2\n";
+                var latitude = folder.File("lat.dgf", extent + "0.1 0.2 0.3 0.4");
+                var longitude = folder.File("lon.dgf", extent + "1.1 1.2 1.3 1.4");
+                var cdg = Path.Combine(folder.Path, "nz.cdg");
+
+                new CombinedDataGridSerializer().Write(cdg, latitude, longitude, null, 6378137, 1 / 298.257222101);
+
+                var lines = File.ReadAllLines(cdg);
+                Assert.Equal("CDG 1", lines[0]);
+                Assert.Equal(6378137, double.Parse(lines[1].Split(' ')[1], CultureInfo.InvariantCulture));
+                Assert.Equal("Grid -44 171 -43 172 2 2", lines[3]);
+                Assert.Equal(new[] { "0.1 1.1 0", "0.2 1.2 0", "0.3 1.3 0", "0.4 1.4 0" }, lines.Skip(4));
+                File.WriteAllText(longitude, "-45 171 -43 172 2 2\n1.1 1.2 1.3 1.4");
+                Assert.Throws<InvalidDataException>(() => new CombinedDataGridSerializer().Write(cdg, latitude, longitude, null, 6378137, 0.0033));
+            }
+        }
+
+        [Theory]
+        [InlineData("NZ", 5, LicenseType.Professional)]
+        [InlineData("NZ", 0, LicenseType.Unlimited)]
+        [InlineData("NZ", 20, LicenseType.Standard)]
+        public async Task SigningInSetsTheLicenceFromTheInvitesLimit(string country, int invites, LicenseType expected)
+        {
+            using (new LocalService(r => (200, "{\"geoip\":{\"Country_code\":\"" + country + "\"}}")))
+            using (var program = new ProgramServices())
+            {
+                var main = MainWindow(program, out var host);
+
+                await main.Login_UserAuthenticated(SignedIn(), new BrimetoConnectUser { UserId = "user-1" }, new[] { new License { InvitesLimit = invites } }, false, false);
+
+                Assert.Equal(expected, program.State.UserLicenseType);
+                Assert.Equal("token-1", program.State.TIDAuthToken);
+                Assert.DoesNotContain("shutdown", host.Messages);
+            }
+        }
+
+        [Fact]
+        public async Task SigningInFromABlockedCountryClosesTheProgram()
+        {
+            using (new LocalService(r => (200, "{\"geoip\":{\"Country_code\":\"CN\"}}")))
+            using (var program = new ProgramServices())
+            {
+                var main = MainWindow(program, out var host);
+
+                Assert.False(await main.Login_UserAuthenticated(SignedIn(), new BrimetoConnectUser { UserId = "user-1" }, new License[0], false, false));
+
+                Assert.Equal("shutdown", host.Messages.Last());
+                Assert.Equal(LicenseType.FreePlan, program.State.UserLicenseType);
+            }
+        }
+
+        public class Shell
+        {
+            public List<string> Calls { get; } = new List<string>();
+
+            [Fusion.PublishedMethod]
+            public void Login_TIDAuthenticated(AuthenticationResult tidAuthResult) => Calls.Add("tid " + tidAuthResult.UserInfo.Email);
+
+            [Fusion.PublishedMethod]
+            public Task<bool> Login_UserAuthenticated(AuthenticationResult tidAuthResult, BrimetoConnectUser user, IEnumerable<License> connectLicenses, bool offline, bool isProxyError)
+            {
+                Calls.Add($"user {user.UserId} {connectLicenses.Count()} {offline}");
+                return Task.FromResult(false);
+            }
+
+            [Fusion.PublishedMethod]
+            public void Seltevel_UserSignedOut() => Calls.Add("signed out");
+        }
+
+        [Fact]
+        public async Task SigningInHandsTheSessionAndTheConnectUserOnAndSigningOutEndsTheSession()
+        {
+            using (var program = new ProgramServices())
+            {
+                var context = new AuthenticationContext(new ClientCredential("key", "secret", "ElsaTia"), new TokenCache());
+                var login = new LoginViewModel(new TraceLogger(), context, program.Connect.Client);
+                var shell = new Shell();
+                program.Host.AddPublisher(shell);
+                login.Host = program.Host;
+
+                await login.SignIn(null);
+                var refreshed = await login.RefreshLogin();
+                await login.SignOut();
+
+                var user = refreshed.UserInfo;
+                Assert.Empty(context.TokenCache.ReadItems());
+                Assert.Equal(new[] { "tid " + user.Email, $"user {user.UniqueId} 0 False", "signed out" }, shell.Calls);
+                Assert.Null(await login.RefreshLogin());
+            }
+        }
+
+        private static AuthenticationResult SignedIn() => new AuthenticationResult
+        {
+            AccessToken = "token-1",
+            ExpiresOn = System.DateTimeOffset.UtcNow.AddHours(1),
+            UserInfo = new UserInfo { Email = "pat@example.com", UniqueId = "user-1" }
+        };
+
+        private static MainWindowViewModel MainWindow(ProgramServices program, out ScriptedHost host)
+        {
+            var config = new UserConfigHandler(program.State, new TraceLogger());
+            var main = new MainWindowViewModel(program.State, program.Resolve<ConnectAPI.IAttributesClient>(), new TraceLogger(),
+                program.Resolve<OtherAPIs.ICoordinatesApiClient>(), program.Resolve<OtherAPIs.IDriveViewerClient>(), program.Connect.Client,
+                program.Resolve<ConnectAPI.IFileSynchronizer>(), program.Resolve<OtherAPIs.IRemoteJobConverterClient>(),
+                program.Resolve<OtherAPIs.ILocalJobConverterClient>(), program.Resolve<OtherAPIs.IPipelinesServiceClient>(),
+                program.Resolve<OtherAPIs.IGeoIPClient>(), new AutoDownloader(new TraceLogger(), null, config), config);
+            host = new ScriptedHost(program.Host);
+            main.Host = host;
+            return main;
+        }
+    }
+}
