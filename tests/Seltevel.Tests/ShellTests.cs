@@ -44,13 +44,14 @@ namespace Seltevel.Tests
             using (new LocalService(r => (200, "{\"geoip\":{\"Country_code\":\"" + country + "\"}}")))
             using (var program = new ProgramServices())
             {
-                var main = MainWindow(program, out var host);
-
-                await main.Login_UserAuthenticated(SignedIn(), new BrimetoConnectUser { UserId = "user-1" }, new[] { new License { InvitesLimit = invites } }, false, false);
+                using (var main = MainWindow(program, out var host))
+                {
+                    await main.Login_UserAuthenticated(SignedIn(), new BrimetoConnectUser { UserId = "user-1" }, new[] { new License { InvitesLimit = invites } }, false, false);
+                    Assert.DoesNotContain("shutdown", host.Messages);
+                }
 
                 Assert.Equal(expected, program.State.UserLicenseType);
                 Assert.Equal("token-1", program.State.TIDAuthToken);
-                Assert.DoesNotContain("shutdown", host.Messages);
             }
         }
 
@@ -60,11 +61,11 @@ namespace Seltevel.Tests
             using (new LocalService(r => (200, "{\"geoip\":{\"Country_code\":\"CN\"}}")))
             using (var program = new ProgramServices())
             {
-                var main = MainWindow(program, out var host);
-
-                Assert.False(await main.Login_UserAuthenticated(SignedIn(), new BrimetoConnectUser { UserId = "user-1" }, new License[0], false, false));
-
-                Assert.Equal("shutdown", host.Messages.Last());
+                using (var main = MainWindow(program, out var host))
+                {
+                    Assert.False(await main.Login_UserAuthenticated(SignedIn(), new BrimetoConnectUser { UserId = "user-1" }, new License[0], false, false));
+                    Assert.Equal("shutdown", host.Messages.Last());
+                }
                 Assert.Equal(LicenseType.FreePlan, program.State.UserLicenseType);
             }
         }
