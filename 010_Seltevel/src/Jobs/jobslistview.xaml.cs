@@ -13,6 +13,14 @@ namespace Seltevel.Jobs
         {
             InitializeComponent();
         }
+
+        private void JobItem_DoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if ((sender as FrameworkElement)?.DataContext is JobListItem item)
+            {
+                (DataContext as Fusion.ViewModel)?.Commands["OpenJob"].Execute(item);
+            }
+        }
     }
 
     public class NewJobOption
