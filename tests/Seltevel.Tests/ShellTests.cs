@@ -2,6 +2,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
+using System.Resources;
+using System.Text;
 using System.Threading.Tasks;
 using Brimeto.Connect.Client.Models;
 using Brimeto.Identity;
@@ -107,6 +111,60 @@ namespace Seltevel.Tests
                 Assert.Empty(context.TokenCache.ReadItems());
                 Assert.Equal(new[] { "tid " + user.Email, $"user {user.UniqueId} 0 False", "signed out" }, shell.Calls);
                 Assert.Null(await login.RefreshLogin());
+            }
+        }
+
+        [Theory]
+        [InlineData("Seltevel.exe", "AppMain")]
+        [InlineData("Seltevel.ProjectsFeature.dll", "ProjectsFeature")]
+        public void TheResourceDictionariesStandWhereTheAttributesOfTheProgramAndTheFeatureNameThem(string file, string type)
+        {
+            var assembly = System.Reflection.Assembly.LoadFrom(file);
+            var pages = new Dictionary<string, byte[]>();
+            using (var reader = new ResourceReader(assembly.GetManifestResourceStream(assembly.GetName().Name + ".g.resources")))
+            {
+                foreach (System.Collections.DictionaryEntry entry in reader)
+                {
+                    reader.GetResourceData((string)entry.Key, out _, out var data);
+                    pages[(string)entry.Key] = data;
+                }
+            }
+
+            var paths = ResourcePaths(file, type).ToList();
+            Assert.Contains("Locales/en-US.xaml", paths);
+            foreach (var path in paths)
+            {
+                Assert.Contains(Path.ChangeExtension(path, ".baml").ToLowerInvariant(), pages.Keys);
+            }
+            if (type == "AppMain")
+            {
+                var strings = Encoding.UTF8.GetString(pages["locales/en-us.baml"]);
+                Assert.All(new[] { "ToDos.Status.New", "ToDos.Status.InProgress", "ToDos.Status.Blocked", "ToDos.CreatedDate", "ToDos.LastModifiedDate" },
+                    key => Assert.Contains(key, strings));
+            }
+        }
+
+        /// <summary>
+        /// Reads the paths that a class's [LocalizedResources] and [ThemeResources] name for every culture, without loading the class (it stands on WPF).
+        /// </summary>
+        private static IEnumerable<string> ResourcePaths(string file, string typeName)
+        {
+            using (var pe = new PEReader(File.OpenRead(file)))
+            {
+                var metadata = pe.GetMetadataReader();
+                var type = metadata.TypeDefinitions.Select(metadata.GetTypeDefinition).Single(t => metadata.GetString(t.Name) == typeName);
+                foreach (var attribute in type.GetCustomAttributes().Select(metadata.GetCustomAttribute))
+                {
+                    var constructor = metadata.GetMemberReference((MemberReferenceHandle)attribute.Constructor);
+                    var name = metadata.GetString(metadata.GetTypeReference((TypeReferenceHandle)constructor.Parent).Name);
+                    var blob = metadata.GetBlobReader(attribute.Value);
+                    blob.ReadUInt16();
+                    var path = blob.ReadSerializedString();
+                    if ((name == "LocalizedResourcesAttribute" || name == "ThemeResourcesAttribute") && blob.ReadUInt16() == 0)
+                    {
+                        yield return path;
+                    }
+                }
             }
         }
 
