@@ -32,9 +32,10 @@ namespace Brimeto.Connect.Client
         {
             var folder = await OpenAsync(HttpMethod.Get, "regions").ConfigureAwait(false);
             var regionsFile = RegionsConfig.RegionsUri;
-            Configuration = regionsFile != null && regionsFile.IsFile && File.Exists(regionsFile.LocalPath)
+            var regions = regionsFile != null && regionsFile.IsFile && File.Exists(regionsFile.LocalPath)
                 ? JsonConvert.DeserializeObject<List<Region>>(File.ReadAllText(regionsFile.LocalPath))
                 : folder.ReadRegions(ServiceUri);
+            Configuration = regions.Select(r => new Region { Location = r.Location, ServiceUri = ServiceListener.Serve(folder, r.ServiceUri) }).ToList();
         }
 
         public async Task<IProjectClient> GetProjectClientAsync(Models.Project project)

@@ -93,7 +93,7 @@ namespace Brimeto.Connect.Client
                     throw new InvalidServiceOperationException("UNAUTHORIZED_LICENSE", $"The project's licence allows {limit} members.");
                 }
 
-                var person = new Person { Identifier = Guid.NewGuid().ToString(), Email = email, Role = role };
+                var person = new Person { Identifier = RemoteFolder.NewIdentifier(), Email = email, Role = role };
                 var record = JObject.FromObject(person);
                 record["Status"] = "PENDING";
                 persons.Add(record);

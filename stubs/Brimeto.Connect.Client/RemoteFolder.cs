@@ -67,6 +67,14 @@ namespace Brimeto.Connect.Client
             }
         }
 
+        /// <summary>
+        /// Gets a new identifier in the service's own form, which is not the GUID form.
+        /// </summary>
+        public static string NewIdentifier()
+        {
+            return Convert.ToBase64String(Guid.NewGuid().ToByteArray()).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        }
+
         public string ContentPath(string relativePath)
         {
             return Path.Combine(Root, relativePath);

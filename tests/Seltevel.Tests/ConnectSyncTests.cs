@@ -57,6 +57,31 @@ namespace Seltevel.Tests
         }
 
         [Fact]
+        public async Task AttributesSetOnOneComputerAreReadOnAnother()
+        {
+            using (var laptop = new ProgramServices(computer: "laptop"))
+            using (var desktop = new ProgramServices(laptop.Connect, "desktop"))
+            {
+                laptop.State.CurrentProjectPath = laptop.Connect.CreateLocalProject(laptop.State, "Bridge");
+                await new ProjectSynchronizer(new TraceLogger(), laptop.State, laptop.Connect.Client).PushProjectAsync(laptop.Host, laptop.State.CurrentProjectPath, CancellationToken.None);
+                var attributes = laptop.Resolve<IAttributesClient>();
+                var client = await attributes.CreateAttributeAsync(AttributeType.PROJECT, "Client");
+                Assert.Equal("Harbour Board", (await attributes.SetProjectAttributeValueAsync(client.Id, "Harbour Board")).Value);
+                var crew = await attributes.CreateAttributeAsync(AttributeType.TODO, "Crew");
+                await attributes.SetToDoAttributeValueAsync("todo-1", crew.Id, "Crew 2");
+                Assert.Null(await attributes.CreateAttributeAsync(AttributeType.PROJECT, "Client"));
+
+                await new ProjectSynchronizer(new TraceLogger(), desktop.State, desktop.Connect.Client).SyncProjectsAsync(desktop.Host, true, CancellationToken.None);
+                desktop.State.CurrentProjectPath = Path.Combine(desktop.State.ConnectStoreFolder, Path.GetFileName(laptop.State.CurrentProjectPath));
+                var read = desktop.Resolve<IAttributesClient>();
+                Assert.Equal("Harbour Board", (await read.GetProjectAttributeAsync("Client")).Value);
+                Assert.Equal("Crew 2", (await read.GetToDoAttributeAsync("todo-1", "Crew")).Value);
+                Assert.Null((await read.GetToDoAttributeAsync("todo-2", "Crew")).Value);
+                Assert.Null(await read.GetProjectAttributeAsync("Surveyor"));
+            }
+        }
+
+        [Fact]
         public void TheTbcLinkRegistersClientsPassesMetadataAndFilesOnAndFollowsTheSignIn()
         {
             var state = new ApplicationState();

@@ -447,7 +447,7 @@ namespace Brimeto.Connect.Data.Sync
         /// </summary>
         private static string NewIdentifier()
         {
-            return Convert.ToBase64String(Guid.NewGuid().ToByteArray()).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            return RemoteFolder.NewIdentifier();
         }
 
         private static InvalidServiceOperationException ProjectDeleted()
