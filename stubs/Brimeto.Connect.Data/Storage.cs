@@ -94,6 +94,7 @@ namespace Brimeto.Connect.Data
             project.Id = storage.NextId();
             project.Created = project.Created == default(DateTimeOffset) ? DateTimeOffset.UtcNow : project.Created;
             project.CreatedBy = project.CreatedBy ?? currentUser;
+            currentUser.Status = currentUser.Status ?? "ACTIVE";
             storage.Persons.Add(currentUser);
             storage.Files.Add(new LocalFile { Type = LocalFile.FolderType, Name = string.Empty, IsRoot = true, Identifier = project.Identifier });
             storage.Save();

@@ -101,6 +101,35 @@ namespace Seltevel.Tests
         }
 
         [Fact]
+        public async Task TheTeamPulledOnAnotherComputerListsTheCreatorAsActiveAndTheInviteeWithTheServicesIdentifier()
+        {
+            using (var service = new ConnectService())
+            {
+                var laptop = service.User("laptop");
+                var path = service.CreateLocalProject(laptop, "Pier");
+                var project = await new ProjectSynchronizer(new TraceLogger(), laptop, service.Client).PushProjectAsync(service.Host(laptop), path, CancellationToken.None);
+                var projectClient = await service.Client.GetProjectClientAsync(new Brimeto.Connect.Client.Models.Project { Identifier = project.Identifier, Location = project.Location });
+                await projectClient.InvokeApiAsync<JObject, Brimeto.Connect.Client.Models.Person>($"{projectClient.ServiceUri}projects/{projectClient.ProjectIdentifier}/users",
+                    new JObject(new JProperty("email", "sam@example.com"), new JProperty("role", "USER")), System.Net.Http.HttpMethod.Post, new Dictionary<string, string> { { "notify", "false" } });
+
+                var desktop = service.User("desktop", "user-2");
+                var synchronizer = new ProjectSynchronizer(new TraceLogger(), desktop, service.Client);
+                await synchronizer.SyncProjectsAsync(service.Host(desktop), true, CancellationToken.None);
+                var pulled = Path.Combine(desktop.ConnectStoreFolder, project.Identifier);
+                await synchronizer.PullProjectTeamAsync(service.Host(desktop), pulled, CancellationToken.None);
+
+                using (var storage = new Storage(pulled))
+                {
+                    // As the team page lists them.
+                    var team = storage.Persons.Where(pp => pp.Deleted == null && !pp.Status.Equals("REMOVED", System.StringComparison.InvariantCultureIgnoreCase)).ToList();
+                    Assert.Equal("ACTIVE", team.Single(p => p.Identifier == laptop.ConnectUserId).Status);
+                    var invitee = team.Single(p => p.Email == "sam@example.com");
+                    Assert.False(System.Guid.TryParse(invitee.Identifier, out _));
+                }
+            }
+        }
+
+        [Fact]
         public async Task AProjectGoneFromConnectIsMarkedRemoved()
         {
             using (var service = new ConnectService())
