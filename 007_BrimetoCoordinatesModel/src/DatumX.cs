@@ -86,7 +86,7 @@ namespace Brimeto.Coordinates.Model
         public override string ToString()
         {
             string name = !string.IsNullOrEmpty(this.DatumName) ? this.DatumName : null;
-            string type = this.DatumType != DatumType.Unknown ? this.DatumType.ToString() : null;
+            string type = this.DatumType != DatumType.Unknown ? this.DatumType.FirstName() : null;
             return name == null || type == null
                 ? name + type
                 : string.Join(" - ", name, type);

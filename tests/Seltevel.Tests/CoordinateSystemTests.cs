@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.XPath;
 using Brimeto.Coordinates.Model;
 using Fusion;
 using Seltevel.CoordinateSystemUI;
 using Seltevel.Jobs;
+using Seltevel.OtherAPIs;
 using Xunit;
 
 namespace Seltevel.Tests
@@ -54,6 +56,53 @@ namespace Seltevel.Tests
                 Assert.Equal("NZGD2000", system.Element("DatumName").Value);
                 Assert.Equal("TransverseMercator", system.XPathSelectElement("Projection/Type").Value);
                 Assert.Equal("0.9996", system.XPathSelectElement("Projection/Scale").Value);
+            }
+        }
+
+        [Fact]
+        public async Task OpeningAJobsLambertSystemWithAThreeParameterDatumShowsItsOriginParallelsAndTranslations()
+        {
+            const string imported = "{\"ZoneInfo\":{\"ZoneSystemId\":-1,\"ZoneName\":\"Lambert\",\"ZoneType\":4,\"OriginLatitude\":0.8,\"OriginLongitude\":0.05,"
+                + "\"OriginNorth\":0,\"OriginEast\":700000,\"OriginScale\":1,\"NorthParallel\":0.85,\"SouthParallel\":0.77},"
+                + "\"DatumInfo\":{\"DatumSystemId\":-1,\"DatumName\":\"Local\",\"DatumType\":1,\"EllipseA\":6378137,\"EllipseInverseFlat\":298.257222101,"
+                + "\"TranslationX\":-168,\"TranslationY\":-60,\"TranslationZ\":320}}";
+            using (new LocalService(r => (200, r.Path.EndsWith("/imports/jxl") ? imported : "[]")))
+            using (var program = new ProgramServices())
+            {
+                var job = JobXmlTests.DefaultTemplate();
+                job.XPathSelectElement("JOBFile/Environment/CoordinateSystem/Projection/Type").Value = "Lambert";
+                var picker = program.Resolve<CoordinateSystemViewModel>();
+                picker.InitialJXL = job;
+                picker.Host = new ScriptedHost(program.Host);
+                // As Fusion does once the picker's view is shown.
+                typeof(ViewModel).GetMethod("Initialize", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(picker, null);
+                for (var i = 0; i < 50 && picker.IsInitializing; i++)
+                {
+                    await Task.Delay(100);
+                }
+
+                Assert.Equal(168, Math.Abs(picker.TranslationX.To(LengthUnit.Metre)), 9);
+                Assert.Equal(ZoneType.LambertConformalConic, picker.ZoneType.Key);
+                Assert.True(picker.ShowZoneOrigin);
+                Assert.True(picker.ShowParallels);
+                Assert.Equal(0.85, picker.ZoneParallel1.To(AngleUnit.eRadians), 9);
+            }
+        }
+
+        [Fact]
+        public async Task TheCoordinatesServiceGetsTheModelsFirstNames()
+        {
+            using (var service = new LocalService(r => (200, r.Path.EndsWith("/nee") ? "{\"North\":1}" : "{\"Id\":\"cs2\"}")))
+            using (var program = new ProgramServices())
+            {
+                var client = program.Resolve<ICoordinatesApiClient>();
+
+                await client.GetNEEAsync("cs1", NEEType.Normalized, new LLH { Latitude = -43.5, Longitude = 172.6 });
+                await client.CreateAsync(new CoordinateSystem { ZoneInfo = Zone59, DatumInfo = Nzgd, GeoidInfo = new GeoidX { GeoidName = "NZGeoid2016" } });
+
+                Assert.Equal("?type=Normalized", service.Requests[0].Query);
+                Assert.Equal("NZGeoid2016.ggf", (string)Newtonsoft.Json.Linq.JObject.Parse(service.Requests[1].Body)["Files"]["Geoid"]);
+                Assert.Equal("NZGD2000 - Molodensky", ((DatumX)Nzgd).ToString());
             }
         }
 

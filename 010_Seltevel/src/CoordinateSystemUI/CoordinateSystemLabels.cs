@@ -16,11 +16,13 @@ namespace Seltevel.CoordinateSystemUI
                     { ZoneType.Plane, "Plane" },
                     { ZoneType.Mercator, "Mercator" },
                     { ZoneType.TransverseMercator, "Transverse Mercator" },
+                    { ZoneType.LambertConformalConic, "Lambert Conformal Conic" },
                     { ZoneType.LambertConformalConic1Parallel, "Lambert Conformal Conic 1 Parallel" },
                     { ZoneType.LambertConformalConic2Parallel, "Lambert Conformal Conic 2 Parallel" },
                     { ZoneType.ObliqueMercatorAngle, "Oblique Mercator Angle" },
                     { ZoneType.ObliqueConformalCylindrical, "Oblique Conformal Cylindrical" },
                     { ZoneType.ObliqueStereographic, "Oblique Stereographic" },
+                    { ZoneType.PolarStereographicZone, "Polar Stereographic" },
                     { ZoneType.RDStereographic, "R.D. Stereographic" },
                     { ZoneType.AlbersEqualAreaConic, "Albers Equal Area Conic" },
                     { ZoneType.CassiniSoldner, "Cassini-Soldner" },
@@ -32,6 +34,7 @@ namespace Seltevel.CoordinateSystemUI
                     { ZoneType.StereographicDouble, "Stereographic Double" },
                     { ZoneType.ProjectionGrid, "Projection grid" },
                     { ZoneType.SnakeGrid, "Snake grid" },
+                    { ZoneType.Site, "Local site" },
                 };
             }
         }

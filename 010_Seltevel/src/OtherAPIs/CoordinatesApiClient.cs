@@ -53,7 +53,14 @@ namespace Seltevel.OtherAPIs
 
         public async Task<DatumInfo> GetDatumAsync(DatumX datum)
         {
-            var json = await Send(HttpMethod.Get, "datums/" + datum.DatumSystemId, null).ConfigureAwait(false);
+            return Datum(await Send(HttpMethod.Get, "datums/" + datum.DatumSystemId, null).ConfigureAwait(false));
+        }
+
+        /// <summary>
+        /// Reads a datum of the service as the kind its DatumType names.
+        /// </summary>
+        private static DatumInfo Datum(JToken json)
+        {
             switch ((DatumType?)(int?)json["DatumType"])
             {
                 case DatumType.Molodensky:
@@ -72,7 +79,7 @@ namespace Seltevel.OtherAPIs
         public async Task<IEnumerable<CoordinateSystem>> SearchAsync(string searchText, double? latitude, double? longitude, CancellationToken cancellationToken)
         {
             var json = await Send(HttpMethod.Get, "coordinatesystems" + Query(searchText, latitude, longitude), null, cancellationToken).ConfigureAwait(false);
-            return json.ToObject<List<CoordinateSystem>>();
+            return json.Select(CoordinateSystem).ToList();
         }
 
         public Task<IEnumerable<CoordinateSystem>> SearchCoordinateSystemsAsync(double? latitude, double? longitude)
@@ -82,14 +89,26 @@ namespace Seltevel.OtherAPIs
 
         public async Task<CoordinateSystemWithCSIB> CreateAsync(CoordinateSystem coordinateSystem)
         {
-            var json = await Send(HttpMethod.Post, "coordinatesystems", JToken.FromObject(coordinateSystem)).ConfigureAwait(false);
+            var body = JToken.FromObject(coordinateSystem);
+            body["Files"] = JObject.FromObject(coordinateSystem.Files.ToDictionary(file => file.Key.FirstName(), file => file.Value));
+            var json = await Send(HttpMethod.Post, "coordinatesystems", body).ConfigureAwait(false);
             return json.ToObject<CoordinateSystemWithCSIB>();
         }
 
         public async Task<CoordinateSystem> ImportFromJXLDocAsync(string jxl)
         {
             var json = await Send(HttpMethod.Post, "coordinatesystems/imports/jxl", new JObject(new JProperty("jxl", jxl))).ConfigureAwait(false);
-            return json.ToObject<CoordinateSystem>();
+            return CoordinateSystem(json);
+        }
+
+        private static CoordinateSystem CoordinateSystem(JToken json)
+        {
+            var coordinateSystem = json.ToObject<CoordinateSystem>();
+            if (json["DatumInfo"] is JObject datum)
+            {
+                coordinateSystem.DatumInfo = Datum(datum);
+            }
+            return coordinateSystem;
         }
 
         public async Task<XDocument> GetCoordinateJxlFromID(string csib64)
@@ -106,13 +125,13 @@ namespace Seltevel.OtherAPIs
 
         public async Task<NEE> GetNEEAsync(string coordinateSystemId, NEEType type, LLH llh)
         {
-            var json = await Send(HttpMethod.Post, $"coordinatesystems/{coordinateSystemId}/nee?type={type}", JToken.FromObject(llh)).ConfigureAwait(false);
+            var json = await Send(HttpMethod.Post, $"coordinatesystems/{coordinateSystemId}/nee?type={type.FirstName()}", JToken.FromObject(llh)).ConfigureAwait(false);
             return json.ToObject<NEE>();
         }
 
         public async Task<LLH> GetLLHAsync(string coordinateSystemId, LLHType type, NEE nee)
         {
-            var json = await Send(HttpMethod.Post, $"coordinatesystems/{coordinateSystemId}/llh?type={type}", JToken.FromObject(nee)).ConfigureAwait(false);
+            var json = await Send(HttpMethod.Post, $"coordinatesystems/{coordinateSystemId}/llh?type={type.FirstName()}", JToken.FromObject(nee)).ConfigureAwait(false);
             return json.ToObject<LLH>();
         }
 
