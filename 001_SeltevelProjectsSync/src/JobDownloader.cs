@@ -58,7 +58,7 @@ namespace Seltevel.ProjectsSync
                 {
                     var folder = Path.GetFullPath(Path.Combine(project.Schedule.ProjectDownloadPath, (item.FolderLocation ?? string.Empty).TrimStart('\\', '/')));
                     var target = Path.GetFullPath(Path.Combine(folder, item.FileName));
-                    if (!target.StartsWith(Path.GetFullPath(project.Schedule.ProjectDownloadPath), StringComparison.OrdinalIgnoreCase))
+                    if (!target.StartsWith(Path.GetFullPath(project.Schedule.ProjectDownloadPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                     {
                         log.Error($"Skipping job file with invalid name: {item.FileName}");
                         partiallyDone = true;

@@ -104,6 +104,7 @@ namespace Seltevel
 
 		private readonly string[] singleInstanceViewModels = new string[] {
 			nameof(EulaViewModel),
+			nameof(LoginViewModel),
 			nameof(CreateJobViewModel),
 			nameof(JobUnitsViewModel),
 			nameof(JobCoordinateSystemViewModel),

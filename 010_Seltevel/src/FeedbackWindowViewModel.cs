@@ -31,14 +31,18 @@ namespace Seltevel
         {
             try
             {
-                await emailClient.SendEmail(applicationState.CurrentTIDUser?.Email, Config.FeedbackEmail, "ElsaTia feedback: " + Subject, Text);
-                Window.Close(true);
+                if (await emailClient.SendEmail(applicationState.CurrentTIDUser?.Email, Config.FeedbackEmail, "ElsaTia feedback: " + Subject, Text) != null)
+                {
+                    Window.Close(true);
+                    return;
+                }
             }
             catch (Exception ex)
             {
                 log.Error("Failed to send feedback", ex);
-                Host.UI.ShowMessageDialog("Sorry, your feedback could not be sent. Please try again later.", "Feedback", "Geometry.Alert");
             }
+
+            Host.UI.ShowMessageDialog("Sorry, your feedback could not be sent. Please try again later.", "Feedback", "Geometry.Alert");
         }
     }
 }

@@ -399,7 +399,7 @@ namespace Seltevel
         [CommandHandler]
         public void ShowHelp(object parameter)
         {
-            var currentView = MainWindowViewModel.allViews.ContainsKey(ViewName) ? MainWindowViewModel.allViews[ViewName] : null;
+            var currentView = ViewName != null && MainWindowViewModel.allViews.ContainsKey(ViewName) ? MainWindowViewModel.allViews[ViewName] : null;
             var helpTopic = currentView?.HelpTopic ?? "Default.htm";
             this.Host.UI.Help.RequestHelp(helpTopic);
         }

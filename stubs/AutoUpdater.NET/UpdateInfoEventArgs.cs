@@ -1,4 +1,4 @@
-// Stand-in for AutoUpdater.NET: the update feed cannot be had, so a check always reports that no update is available.
+// Stand-in for AutoUpdater.NET: the result of a check of the update feed.
 using System;
 
 namespace AutoUpdaterDotNET
@@ -6,6 +6,16 @@ namespace AutoUpdaterDotNET
     public class UpdateInfoEventArgs : EventArgs
     {
         public bool IsUpdateAvailable { get; set; }
+
+        /// <summary>
+        /// Gets or sets the version the feed offers.
+        /// </summary>
+        public string CurrentVersion { get; set; }
+
+        /// <summary>
+        /// Gets or sets where the offered version is downloaded from.
+        /// </summary>
+        public string DownloadURL { get; set; }
 
         public Exception Error { get; set; }
     }

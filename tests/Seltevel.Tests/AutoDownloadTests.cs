@@ -67,6 +67,30 @@ namespace Seltevel.Tests
             }
         }
 
+        [Fact]
+        public async Task AJobFileOutsideTheDownloadFolderIsNotWritten()
+        {
+            using (var downloads = new TestFolder())
+            {
+                var sibling = "../" + Path.GetFileName(downloads.Path) + "2";
+                LocalService service = null;
+                using (service = new LocalService(r => r.Path.EndsWith("/jobs/manifest")
+                    ? (200, "{\"pageIndex\":0,\"totalItems\":1,\"items\":[{\"jobName\":\"Piers\",\"fileName\":\"Piers.jxl\",\"folderLocation\":\"" + sibling + "\",\"downloadUrl\":\"" + service.BaseUrl + "/files/Piers.jxl\"}]}")
+                    : (200, "<JOBFile />")))
+                using (var program = new ProgramServices())
+                {
+                    var config = new UserConfigHandler(program.State, new TraceLogger());
+                    var project = Schedule(config, "bridge", "Bridge", program.State.AppDataFolder, downloads.Path, "00:10");
+                    var scheduleState = new ScheduleApplicationState(program.State);
+                    var jobDownloader = new JobDownloader(new TraceLogger(), program.Resolve<IJobServiceClient>(),
+                        new ScheduleFileSynchronizer(scheduleState, new TraceLogger(), program.Connect.Client), scheduleState, new SchedulerJsonSerializerUtility());
+
+                    Assert.True(await jobDownloader.DoDownloadAllFilesFromManifest(project, DateTime.MinValue));
+                    Assert.False(File.Exists(Path.Combine(downloads.Path + "2", "Piers.jxl")));
+                }
+            }
+        }
+
         private static SelteVelProjects Schedule(UserConfigHandler config, string id, string name, string projectPath, string downloadPath, string interval)
         {
             config[id] = new DownloadSchedule

@@ -130,6 +130,27 @@ namespace Seltevel.Tests
         }
 
         [Fact]
+        public async Task TheAddressSetOnOneComputerIsReadOnAnother()
+        {
+            using (var service = new ConnectService())
+            {
+                var laptop = service.User("laptop");
+                var path = service.CreateLocalProject(laptop, "Wharf");
+                await new ProjectSynchronizer(new TraceLogger(), laptop, service.Client).PushProjectAsync(service.Host(laptop), path, CancellationToken.None);
+                var address = new ProjectAddress { Text = "1 Quay Street", Coordinates = new List<double[]> { new[] { 174.77, -36.84 } } };
+                Assert.True(await new ProjectSynchronizer(new TraceLogger(), laptop, service.Client).UpdateAddressAsync(path, address));
+
+                var desktop = service.User("desktop");
+                var synchronizer = new ProjectSynchronizer(new TraceLogger(), desktop, service.Client);
+                await synchronizer.SyncProjectsAsync(service.Host(desktop), true, CancellationToken.None);
+
+                var read = synchronizer.GetProjectAddress(Path.Combine(desktop.ConnectStoreFolder, Path.GetFileName(path)));
+                Assert.Equal("1 Quay Street", read.Text);
+                Assert.Equal(-36.84, read.Coordinates.Single()[1]);
+            }
+        }
+
+        [Fact]
         public async Task AProjectGoneFromConnectIsMarkedRemoved()
         {
             using (var service = new ConnectService())

@@ -74,6 +74,41 @@ namespace Seltevel.Tests
             }
         }
 
+        [Fact]
+        public void TheMainWindowShowsAnUpdateOnlyWhenTheFeedOffersANewerVersion()
+        {
+            var offered = "999.0";
+            using (new LocalService(r => (200, $"<item><version>{offered}</version><url>http://localhost/setup.msi</url></item>")))
+            using (var program = new ProgramServices())
+            using (var main = MainWindow(program, out _))
+            {
+                Assert.True(main.IsUpdateAvailable);
+                offered = "0.0.1";
+                UpdateService.CheckForUpdates();
+                Assert.False(main.IsUpdateAvailable);
+            }
+        }
+
+        [Fact]
+        public async Task FeedbackTheEmailServiceRefusesKeepsTheWindowOpen()
+        {
+            using (new LocalService(r => (500, "{}")))
+            using (var program = new ProgramServices())
+            {
+                var feedback = program.Resolve<FeedbackWindowViewModel>();
+                var window = new ScriptedHost.Window();
+                var host = new ScriptedHost(program.Host);
+                feedback.Window = window;
+                feedback.Host = host;
+                feedback.Text = "The map is blank";
+
+                await feedback.Send(null);
+
+                Assert.False(window.Closed);
+                Assert.Contains(host.Messages, m => m.Contains("could not be sent"));
+            }
+        }
+
         public class Shell
         {
             public List<string> Calls { get; } = new List<string>();

@@ -115,6 +115,13 @@ namespace Seltevel.ProjectsFeature.ConnectAPI
                 }
                 else
                 {
+                    // The address comes back as it was sent, where StorageExtensions keeps it.
+                    var project = storage.Project.Get();
+                    if (project.Address != null)
+                    {
+                        storage.SetProperty(project, "ProjectAddress", project.Address);
+                    }
+
                     await storage.Persons.PullAsync(remote).ConfigureAwait(false);
                     var user = storage.Persons.Get(storage.CurrentUserIdentifier);
                     if (user == null || user.Deleted != null)
@@ -247,13 +254,24 @@ namespace Seltevel.ProjectsFeature.ConnectAPI
             }
         }
 
-        public Task<bool> UpdateAddressAsync(string projectPath, ProjectAddress address)
+        /// <summary>
+        /// Keeps the project's address, and sends it to Connect with the project record when the project is there.
+        /// </summary>
+        public async Task<bool> UpdateAddressAsync(string projectPath, ProjectAddress address)
         {
             using (var storage = new Storage(projectPath))
             {
+                var project = storage.Project.Get();
+                project.Address = address == null ? null : JsonConvert.SerializeObject(address);
+                project.IsModified = true;
                 storage.SetProjectAddress(address);
+                var remote = await SyncClient.CreateAsync(connectClient, storage).ConfigureAwait(false);
+                if (remote != null && storage.GetProjectState() != ProjectState.LocalOnly)
+                {
+                    await storage.Project.PushAsync(remote).ConfigureAwait(false);
+                }
             }
-            return Task.FromResult(true);
+            return true;
         }
 
         public Task<ProjectSettings> GetProjectSettingsAsync(string projectPath)

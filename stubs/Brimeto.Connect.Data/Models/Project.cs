@@ -12,6 +12,11 @@ namespace Brimeto.Connect.Data.Models
 
         public string AccessLevel { get; set; }
 
+        /// <summary>
+        /// Gets or sets the project's address, as the program gives it (JSON).
+        /// </summary>
+        public string Address { get; set; }
+
         public Person CreatedBy { get; set; }
 
         public ProjectSettings Settings { get; set; } = new ProjectSettings();

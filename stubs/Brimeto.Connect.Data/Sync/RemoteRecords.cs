@@ -69,6 +69,7 @@ namespace Brimeto.Connect.Data.Sync
         public string Location { get; set; }
         public string LicenseIdentifier { get; set; }
         public string AccessLevel { get; set; }
+        public string Address { get; set; }
         public string CreatedBy { get; set; }
         public DateTimeOffset Created { get; set; }
         public DateTimeOffset Modified { get; set; }

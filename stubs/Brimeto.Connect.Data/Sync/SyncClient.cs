@@ -73,6 +73,7 @@ namespace Brimeto.Connect.Data.Sync
                 project.Location = remote.Location;
                 project.LicenseIdentifier = remote.LicenseIdentifier;
                 project.AccessLevel = remote.AccessLevel;
+                project.Address = remote.Address;
                 project.Created = remote.Created;
                 project.Modified = remote.Modified;
                 project.Statistics.Updated = remote.Modified;
@@ -105,6 +106,7 @@ namespace Brimeto.Connect.Data.Sync
                 remote.Location = project.Location;
                 remote.LicenseIdentifier = project.LicenseIdentifier;
                 remote.AccessLevel = project.AccessLevel;
+                remote.Address = project.Address;
                 remote.TodosAreRestricted = project.Settings.TodosAreRestricted;
                 remote.InvitesAreRestricted = project.Settings.InvitesAreRestricted;
                 remote.Modified = DateTimeOffset.UtcNow;
