@@ -1333,6 +1333,7 @@ namespace Seltevel
 				var dialogResult = Host.UI.ShowDialog("ProjectSetup.AddFilesToProjectView", manifest);
 				if (dialogResult == null)
 				{
+					applicationState.IntermCurrentProjectPath = null;
 					return;
 				}
 				var response = dialogResult as List<long>;

@@ -8,11 +8,21 @@ namespace Seltevel.Common
     /// </summary>
     public class ApplicationState : IApplicationState
     {
+        private string currentProjectPath;
+
         public string AppDataFolder { get; set; }
 
         public string ConnectStoreFolder => AppDataFolder == null ? null : Path.Combine(AppDataFolder, "Projects");
 
-        public string CurrentProjectPath { get; set; }
+        /// <summary>
+        /// Gets or sets the project the program works in: while the user has chosen another project for files from TBC
+        /// (<see cref="IntermCurrentProjectPath"/>), that one.
+        /// </summary>
+        public string CurrentProjectPath
+        {
+            get => IntermCurrentProjectPath ?? currentProjectPath;
+            set => currentProjectPath = value;
+        }
 
         public string IntermCurrentProjectPath { get; set; }
 

@@ -6,8 +6,10 @@ using System.Threading.Tasks;
 using Brimeto.Connect.Data;
 using Brimeto.Connect.Data.Models;
 using Fusion;
+using Seltevel.Attachments;
 using Seltevel.Common;
 using Seltevel.ConnectAPI;
+using Seltevel.ProjectSetup;
 using Seltevel.ProjectsFeature.ConnectAPI;
 using Seltevel.TBC_IPC;
 using SeltevelInterfaces;
@@ -78,6 +80,52 @@ namespace Seltevel.Tests
                 Assert.Equal("Crew 2", (await read.GetToDoAttributeAsync("todo-1", "Crew")).Value);
                 Assert.Null((await read.GetToDoAttributeAsync("todo-2", "Crew")).Value);
                 Assert.Null(await read.GetProjectAttributeAsync("Surveyor"));
+            }
+        }
+
+        [Fact]
+        public async Task AFolderMadeUnderConfigurationAndAFileAddedForTbcGoIntoTheChosenProject()
+        {
+            using (var program = new ProgramServices())
+            {
+                var state = program.State;
+                state.CurrentProjectPath = program.Connect.CreateLocalProject(state, "Bridge");
+                var chosen = program.Connect.CreateLocalProject(state, "Tunnel");
+                using (var storage = new Storage(chosen))
+                {
+                    storage.Files.RootFolder.AddFolder("Configuration");
+                }
+                await new ProjectSynchronizer(new TraceLogger(), state, program.Connect.Client).PushProjectAsync(program.Host, chosen, CancellationToken.None);
+                state.IntermCurrentProjectPath = chosen;
+                var source = Path.Combine(state.AppDataFolder, "codes.fxl");
+                File.WriteAllText(source, "<FXL/>");
+
+                long fileId;
+                using (var storage = new Storage(state.CurrentProjectPath))
+                {
+                    // As the "New folder..." dialog does under the Configuration folder of the project's tree.
+                    var tree = new ConnectFiles();
+                    tree.AddSubFolder(storage.Files.RootFolder, new System.Collections.Generic.List<long>(), "Tunnel");
+                    var survey = storage.CreateOrFindFolder(tree.SubFolders.Single(f => f.DisplayName == "Configuration").Path + "\\Survey", true, out var created);
+                    Assert.True(created);
+                    var file = await survey.AddFileAsync(source, "codes.fxl");
+                    fileId = file.Id;
+                    Assert.Equal(Path.Combine("Configuration", "Survey", "codes.fxl"), new FileAttachment(file).ConnectPath);
+                }
+                Assert.True(await program.Resolve<IFileSynchronizer>().PushAsync(program.Host, fileId, new Progress()));
+
+                using (var storage = new Storage(chosen))
+                {
+                    var codes = storage.Files.Single(f => f.Name == "codes.fxl");
+                    Assert.Equal("Configuration", codes.ParentFolder.ParentFolder.Name);
+                    Assert.True(codes.ParentFolder.ParentFolder.ParentFolder.IsRootFolder);
+                    Assert.Equal(LocalFileStatus.Current, codes.GetStatus());
+                }
+                state.IntermCurrentProjectPath = null;
+                using (var storage = new Storage(state.CurrentProjectPath))
+                {
+                    Assert.DoesNotContain(storage.Files, f => f.Name == "codes.fxl");
+                }
             }
         }
 

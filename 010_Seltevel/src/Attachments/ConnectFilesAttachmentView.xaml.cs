@@ -8,5 +8,19 @@ namespace Seltevel.Attachments
         {
             InitializeComponent();
         }
+
+        private void DropZone_Drop(object sender, System.Windows.DragEventArgs e)
+        {
+            (DataContext as ConnectFilesAttachmentViewModel)?.DoDrop(e);
+        }
+
+        private void DropZone_DragOver(object sender, System.Windows.DragEventArgs e)
+        {
+            if (DataContext is ConnectFilesAttachmentViewModel viewModel)
+            {
+                e.Effects = viewModel.DoDragOver(e);
+                e.Handled = true;
+            }
+        }
     }
 }

@@ -12,7 +12,7 @@ using Newtonsoft.Json;
 namespace Brimeto.Connect.Data.Models
 {
     /// <summary>
-    /// A file or folder of the project: its working copy lies at <see cref="GetFullPath"/> in the project's folder.
+    /// A file or folder of the project: its working copy lies at <see cref="GetContentPath"/> in the project's folder.
     /// </summary>
     public class LocalFile : NamedEntity
     {
@@ -103,7 +103,7 @@ namespace Brimeto.Connect.Data.Models
                 return LocalFileStatus.IsNew;
             }
 
-            if (IsFolder ? !Directory.Exists(GetFullPath()) : SyncedVersion > 0 && !File.Exists(GetFullPath()))
+            if (IsFolder ? !Directory.Exists(GetContentPath()) : SyncedVersion > 0 && !File.Exists(GetContentPath()))
             {
                 return LocalFileStatus.DeletedLocal;
             }
@@ -127,9 +127,17 @@ namespace Brimeto.Connect.Data.Models
         }
 
         /// <summary>
-        /// Gets the path of the working copy.
+        /// Gets the file's place in the project: the root's name and the names of the folders down to it.
         /// </summary>
         public string GetFullPath()
+        {
+            return IsRoot || EmbeddedInTodoId.HasValue ? Name : Path.Combine(ParentFolder.GetFullPath(), Name);
+        }
+
+        /// <summary>
+        /// Gets the path of the working copy on this computer.
+        /// </summary>
+        public string GetContentPath()
         {
             if (IsRoot)
             {
@@ -141,12 +149,7 @@ namespace Brimeto.Connect.Data.Models
                 return Path.Combine(Storage.Folder, ".attachments", EmbeddedInTodoId.Value.ToString(), Name);
             }
 
-            return Path.Combine(ParentFolder.GetFullPath(), Name);
-        }
-
-        public string GetContentPath()
-        {
-            return GetFullPath();
+            return Path.Combine(ParentFolder.GetContentPath(), Name);
         }
 
         public LocalFile AddFolder(string name)
@@ -158,7 +161,7 @@ namespace Brimeto.Connect.Data.Models
             }
 
             var folder = Storage.Files.Add(new LocalFile { Type = FolderType, Name = name, ParentId = Id, IsModified = true });
-            Directory.CreateDirectory(folder.GetFullPath());
+            Directory.CreateDirectory(folder.GetContentPath());
             return folder;
         }
 
@@ -224,15 +227,15 @@ namespace Brimeto.Connect.Data.Models
         {
             if (IsFolder)
             {
-                Directory.CreateDirectory(GetFullPath());
+                Directory.CreateDirectory(GetContentPath());
             }
-            else if (!File.Exists(GetFullPath()))
+            else if (!File.Exists(GetContentPath()))
             {
                 var version = Versions.FirstOrDefault(v => v.Version == SyncedVersion);
                 if (version != null && File.Exists(version.GetContentPath()))
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(GetFullPath()));
-                    File.Copy(version.GetContentPath(), GetFullPath(), true);
+                    Directory.CreateDirectory(Path.GetDirectoryName(GetContentPath()));
+                    File.Copy(version.GetContentPath(), GetContentPath(), true);
                 }
                 else
                 {
@@ -281,13 +284,13 @@ namespace Brimeto.Connect.Data.Models
             return Task.Run(() =>
             {
                 var client = (SyncClient)remote;
-                client.DownloadVersion(Identifier, Version, targetPath ?? GetFullPath(), options, progress, cancellationToken);
+                client.DownloadVersion(Identifier, Version, targetPath ?? GetContentPath(), options, progress, cancellationToken);
                 if (targetPath == null)
                 {
                     SyncedVersion = Version;
                     ContentChanged = false;
-                    Hash = ComputeHash(GetFullPath());
-                    Size = new FileInfo(GetFullPath()).Length;
+                    Hash = ComputeHash(GetContentPath());
+                    Size = new FileInfo(GetContentPath()).Length;
                     Storage.Save();
                 }
             }, cancellationToken);
@@ -320,7 +323,7 @@ namespace Brimeto.Connect.Data.Models
 
         private void WriteContent(string sourcePath)
         {
-            var target = GetFullPath();
+            var target = GetContentPath();
             Directory.CreateDirectory(Path.GetDirectoryName(target));
             if (!string.Equals(Path.GetFullPath(sourcePath), Path.GetFullPath(target), StringComparison.OrdinalIgnoreCase))
             {
@@ -336,10 +339,10 @@ namespace Brimeto.Connect.Data.Models
 
         private void Move(long? parentId, string name)
         {
-            var source = GetFullPath();
+            var source = GetContentPath();
             ParentId = parentId;
             Name = name;
-            var target = GetFullPath();
+            var target = GetContentPath();
             if (IsFolder ? Directory.Exists(source) : File.Exists(source))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
@@ -359,7 +362,7 @@ namespace Brimeto.Connect.Data.Models
 
         private void DeleteWorkingCopy()
         {
-            var path = GetFullPath();
+            var path = GetContentPath();
             if (IsFolder && Directory.Exists(path) && !IsRoot)
             {
                 Directory.Delete(path, true);

@@ -557,7 +557,7 @@ namespace Brimeto.Connect.Data.Sync
                 });
                 if (local.IsFolder)
                 {
-                    Directory.CreateDirectory(local.GetFullPath());
+                    Directory.CreateDirectory(local.GetContentPath());
                 }
             }
             else if (remote.IsDeleted)
@@ -568,15 +568,15 @@ namespace Brimeto.Connect.Data.Sync
                     return;
                 }
 
-                if (!local.IsDeleted && (local.IsFolder ? Directory.Exists(local.GetFullPath()) : File.Exists(local.GetFullPath())))
+                if (!local.IsDeleted && (local.IsFolder ? Directory.Exists(local.GetContentPath()) : File.Exists(local.GetContentPath())))
                 {
                     if (local.IsFolder)
                     {
-                        Directory.Delete(local.GetFullPath(), true);
+                        Directory.Delete(local.GetContentPath(), true);
                     }
                     else
                     {
-                        File.Delete(local.GetFullPath());
+                        File.Delete(local.GetContentPath());
                     }
                 }
                 local.IsDeleted = true;
@@ -592,10 +592,10 @@ namespace Brimeto.Connect.Data.Sync
             }
             else if (remote.Name != local.Name || parent.Id != local.ParentId)
             {
-                var source = local.GetFullPath();
+                var source = local.GetContentPath();
                 local.Name = remote.Name;
                 local.ParentId = parent.Id;
-                var target = local.GetFullPath();
+                var target = local.GetContentPath();
                 if (local.IsFolder ? Directory.Exists(source) : File.Exists(source))
                 {
                     Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
@@ -629,9 +629,9 @@ namespace Brimeto.Connect.Data.Sync
             }
 
             var file = storage.Files.Add(new LocalFile { Identifier = remote.Identifier, Type = LocalFile.FileType, Name = remote.Name, EmbeddedInTodoId = todo.Id, Version = remote.Version });
-            DownloadVersion(remote.Identifier, remote.Version, file.GetFullPath(), null, null, CancellationToken.None);
+            DownloadVersion(remote.Identifier, remote.Version, file.GetContentPath(), null, null, CancellationToken.None);
             file.SyncedVersion = remote.Version;
-            file.Hash = LocalFile.ComputeHash(file.GetFullPath());
+            file.Hash = LocalFile.ComputeHash(file.GetContentPath());
             file.Size = remote.Size;
             AddVersions(file, remote);
             return file;
@@ -662,7 +662,7 @@ namespace Brimeto.Connect.Data.Sync
         private void Upload(LocalFile file, RemoteFile remote, Action<int> progress, CancellationToken cancellationToken)
         {
             var version = remote.Version + 1;
-            var source = file.GetFullPath();
+            var source = file.GetContentPath();
             var target = folder.ContentPath(Path("content", remote.Identifier, version.ToString()));
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
             Copy(source, target, 81920, progress, cancellationToken);
