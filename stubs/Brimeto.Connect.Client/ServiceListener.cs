@@ -30,7 +30,7 @@ namespace Brimeto.Connect.Client
             this.address = address;
             listener.Prefixes.Add(address.ToString());
             listener.Start();
-            Task.Run(Serve);
+            Task.Run(Listen);
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Brimeto.Connect.Client
             return port;
         }
 
-        private async Task Serve()
+        private async Task Listen()
         {
             while (listener.IsListening)
             {

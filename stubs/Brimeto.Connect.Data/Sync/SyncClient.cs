@@ -292,7 +292,7 @@ namespace Brimeto.Connect.Data.Sync
 
                 if (remote == null)
                 {
-                    remote = new RemoteFile { Identifier = file.Identifier ?? NewIdentifier(), Type = file.Type };
+                    remote = new RemoteFile { Identifier = file.Identifier ?? RemoteFolder.NewIdentifier(), Type = file.Type };
                     files.Add(remote);
                 }
 
@@ -379,7 +379,7 @@ namespace Brimeto.Connect.Data.Sync
             foreach (var todo in storage.Todos.Where(t => (t.Identifier == null || t.IsModified) && (only == null || only.Contains(t.Id))).ToList())
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                todo.Identifier = todo.Identifier ?? NewIdentifier();
+                todo.Identifier = todo.Identifier ?? RemoteFolder.NewIdentifier();
                 var attachments = storage.Attachments.GetTargets<LocalFile>(todo).Select(d => storage.Files.Get(d.Id)).ToList();
                 foreach (var file in attachments.Where(f => f.Identifier == null || f.IsModified || f.ContentChanged))
                 {
@@ -432,7 +432,7 @@ namespace Brimeto.Connect.Data.Sync
             foreach (var comment in storage.Comments.Where(c => (c.Identifier == null || c.IsModified) && (only == null || only.Contains(c.Id))).ToList())
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                comment.Identifier = comment.Identifier ?? NewIdentifier();
+                comment.Identifier = comment.Identifier ?? RemoteFolder.NewIdentifier();
                 folder.Update<List<RemoteComment>, bool>(CommentsPath, comments =>
                 {
                     comments.RemoveAll(c => c.Identifier == comment.Identifier);
@@ -447,11 +447,6 @@ namespace Brimeto.Connect.Data.Sync
         /// <summary>
         /// Makes a service identifier; it is not in the GUID form the program takes for an identifier the service has not given yet.
         /// </summary>
-        private static string NewIdentifier()
-        {
-            return RemoteFolder.NewIdentifier();
-        }
-
         private static InvalidServiceOperationException ProjectDeleted()
         {
             return new InvalidServiceOperationException("PROJECT_DELETED", "The service no longer holds the project.");
