@@ -74,7 +74,8 @@ namespace Fusion.Formatting
             value = Double.NaN;
 
             var match = Regexes.DecimalFormat.Match(text);
-            if (match.Success && TryParseDouble(match.Groups[1].Value, out value))
+            var parsed = match.Success && TryParseDouble(match.Groups[1].Value, out value);
+            if (parsed)
             {
                 var unitSymbol = match.Groups[3].Value;
                 if (unitSymbol == symbols.TonsPerCubicMeter)
@@ -99,7 +100,7 @@ namespace Fusion.Formatting
                 }
             }
 
-            return match.Success;
+            return parsed;
         }
 
         private double ConvertValue(double value, DensityUnit densityUnit)

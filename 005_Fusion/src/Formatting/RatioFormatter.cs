@@ -60,7 +60,8 @@ namespace Fusion.Formatting
             value = double.NaN;
 
             var match = Regexes.DecimalFormat.Match(text);
-            if (match.Success && TryParseDouble(match.Groups[1].Value, out value))
+            var parsed = match.Success && TryParseDouble(match.Groups[1].Value, out value);
+            if (parsed)
             {
                 var unitSymbol = match.Groups[3].Value;
                 if (unitSymbol == symbols.Percent || unitSymbol == symbols.Permille)
@@ -73,7 +74,7 @@ namespace Fusion.Formatting
                 }
             }
 
-            return match.Success;
+            return parsed;
         }
 
         private double ConvertValue(double value, RatioUnit ratioUnit)
