@@ -8,7 +8,7 @@ namespace Fusion.Formatting
         public static readonly string NamePrefix = "Length4Formatter.";
         public static Length4Formatter Default = new Length4Formatter();
 
-        private const double In4InMm4 = 0.15748031496;
+        private const double In4InMm4 = 1.0 / (25.4 * 25.4 * 25.4 * 25.4);
 
         public Length4Formatter()
             : this(Length4Units.Millimeter)
@@ -73,7 +73,8 @@ namespace Fusion.Formatting
             value = double.NaN;
 
             var match = Regexes.DecimalFormat.Match(text);
-            if (match.Success && TryParseDouble(match.Groups[1].Value, out value))
+            var parsed = match.Success && TryParseDouble(match.Groups[1].Value, out value);
+            if (parsed)
             {
                 var unitSymbol = match.Groups[3].Value;
                 if (unitSymbol == symbols.Length4Centimeter)
@@ -86,7 +87,7 @@ namespace Fusion.Formatting
                 }
             }
 
-            return match.Success;
+            return parsed;
         }
 
         private double ConvertValue(double value, Length4Units length4Units)
