@@ -82,6 +82,13 @@ namespace Seltevel.Tests
             Assert.Equal("224.8 lbf", force.ToString(Force.From(1, ForceUnit.Kilonewton), new UnitSymbols()));
             Assert.True(force.TryParse("3", new UnitSymbols(), out var parsedForce));
             Assert.Equal(3000, parsedForce.Newtons, 9);
+
+            var inches4 = new Length4Formatter(Length4Units.Inch, Length4Units.Inch, "F3", Invariant);
+            Assert.Equal("1.000 in⁴", inches4.ToString(System.Math.Pow(25.4, 4), new UnitSymbols()));
+            var inches6 = new WarpingFormatter(WarpingUnit.Inch, WarpingUnit.Inch, "F3", Invariant);
+            Assert.Equal("1.000 in⁶", inches6.ToString(System.Math.Pow(25.4, 6), new UnitSymbols()));
+            Assert.True(inches6.TryParse("2 in⁶", new UnitSymbols(), out var parsedWarping));
+            Assert.Equal(2 * System.Math.Pow(25.4, 6), parsedWarping, 3);
         }
 
         [Fact]
@@ -92,6 +99,7 @@ namespace Seltevel.Tests
             Assert.False(length.TryParse("12 apples", FeetSymbols, out _));
             Assert.False(new AngleFormatter(AngleUnit.eDegrees, AngleFormat.eDecimalDegrees).TryParse("north", new UnitSymbols(), out _));
             Assert.False(new AreaFormatter().TryParse("x", new UnitSymbols(), out _));
+            Assert.False(new RatioFormatter().TryParse("1e999", new UnitSymbols(), out _));
         }
 
         [Fact]

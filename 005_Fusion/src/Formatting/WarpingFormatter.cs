@@ -7,7 +7,7 @@ namespace Fusion.Formatting
         public static readonly string NamePrefix = "WarpingFormatter.";
         public static WarpingFormatter Default = new WarpingFormatter();
 
-        private const double In6InMm6 = 0.2362206;
+        private const double In6InMm6 = 1.0 / (25.4 * 25.4 * 25.4 * 25.4 * 25.4 * 25.4);
 
         public WarpingFormatter()
             : this(WarpingUnit.Millimeter)
@@ -72,7 +72,8 @@ namespace Fusion.Formatting
             value = double.NaN;
 
             var match = Regexes.DecimalFormat.Match(text);
-            if (match.Success && TryParseDouble(match.Groups[1].Value, out value))
+            var parsed = match.Success && TryParseDouble(match.Groups[1].Value, out value);
+            if (parsed)
             {
                 var unitSymbol = match.Groups[3].Value;
                 if (unitSymbol == symbols.WarpingCentimeter)
@@ -85,7 +86,7 @@ namespace Fusion.Formatting
                 }
             }
 
-            return match.Success;
+            return parsed;
         }
 
         private double ConvertValue(double value, WarpingUnit warpingUnit)
