@@ -153,8 +153,8 @@ namespace Fusion.Services
                 Owner = OwnerWindow(),
                 Content = new UI.ProgressView { Progress = progress, MinWidth = 320, Margin = new Thickness(12) }
             };
-            window.Closing += (s, e) => progress.Cancel();
             var operation = System.Threading.Tasks.Task.Run(() => backgroundOperation(progress));
+            window.Closing += (s, e) => { if (!operation.IsCompleted) progress.Cancel(); };
             operation.ContinueWith(t => window.Dispatcher.Invoke(window.Close));
             window.ShowDialog();
             return !progress.CancellationToken.IsCancellationRequested && operation.Status == System.Threading.Tasks.TaskStatus.RanToCompletion;
