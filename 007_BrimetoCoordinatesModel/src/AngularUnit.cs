@@ -4,6 +4,6 @@ namespace Brimeto.Coordinates.Model
     {
         Degree = 9102,
         Grad = 9105,
-        Radian = 9109
+        Radian = 9101
     }
 }
