@@ -7,7 +7,7 @@ namespace Brimeto.Coordinates.Model
         public double Z { get; set; }
         public override bool Equals(object obj)
         {
-            if (obj is XYZ point)
+            if (obj is Coord point)
             {
                 return this.X.ApproxEqual(point.X, 8) && this.Y.ApproxEqual(point.Y, 8) && this.Z.ApproxEqual(point.Z, 8);
             }
