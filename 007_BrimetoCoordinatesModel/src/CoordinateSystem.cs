@@ -223,7 +223,13 @@ namespace Brimeto.Coordinates.Model
                 GlobalGeogCSEPSG = this.GlobalGeogCSEPSG,
                 GlobalGeocCSEPSG = this.GlobalGeocCSEPSG,
                 VertCSEPSG = this.VertCSEPSG,
-                VerticalDatumEPSG = this.VerticalDatumEPSG
+                VerticalDatumEPSG = this.VerticalDatumEPSG,
+                AngularUnitToRadiansMultiplier = this.AngularUnitToRadiansMultiplier,
+                PlaneUnitToMetersMultiplier = this.PlaneUnitToMetersMultiplier,
+                VerticalUnitToMetersMultiplier = this.VerticalUnitToMetersMultiplier,
+                AngularUnitName = this.AngularUnitName,
+                PlaneUnitName = this.PlaneUnitName,
+                VerticalUnitName = this.VerticalUnitName
             };
         }
 
