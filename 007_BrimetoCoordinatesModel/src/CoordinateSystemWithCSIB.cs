@@ -39,7 +39,7 @@ namespace Brimeto.Coordinates.Model
             if (obj is CoordinateSystemWithCSIB coordSys)
             {
                 return EqualityComparer<CoordinateSystem>.Default.Equals(this.CoordinateSystem, coordSys.CoordinateSystem)
-                    && EqualityComparer<sbyte[]>.Default.Equals(this.Csib, coordSys.Csib);
+                    && System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(this.Csib, coordSys.Csib);
             }
             return false;
         }
@@ -51,7 +51,7 @@ namespace Brimeto.Coordinates.Model
         {
             var hashCode = 1360903110;
             hashCode = hashCode * -1521134295 + EqualityComparer<CoordinateSystem>.Default.GetHashCode(this.CoordinateSystem);
-            hashCode = hashCode * -1521134295 + EqualityComparer<sbyte[]>.Default.GetHashCode(this.Csib);
+            hashCode = hashCode * -1521134295 + System.Collections.StructuralComparisons.StructuralEqualityComparer.GetHashCode(this.Csib);
             return hashCode;
         }
     }
