@@ -80,7 +80,9 @@ namespace Brimeto.Coordinates.Model
                 GlobalEllipseA = this.GlobalEllipseA,
                 GlobalEllipseInverseFlat = this.GlobalEllipseInverseFlat,
                 GlobalEllipseSystemId = this.GlobalEllipseSystemId,
-                ReferenceGlobalFrameID = this.ReferenceGlobalFrameID
+                ReferenceGlobalFrameID = this.ReferenceGlobalFrameID,
+                m_bSupports2DCorrections = this.m_bSupports2DCorrections,
+                m_bSupports3DCorrections = this.m_bSupports3DCorrections
             };
         }
 

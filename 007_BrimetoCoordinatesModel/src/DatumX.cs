@@ -44,7 +44,9 @@ namespace Brimeto.Coordinates.Model
                 DatumType = this.DatumType,
                 DatumName = this.DatumName,
                 Area = this.Area,
-                Extents = (Extents)this.Extents?.Clone()
+                Extents = (Extents)this.Extents?.Clone(),
+                m_bSupports2DCorrections = this.m_bSupports2DCorrections,
+                m_bSupports3DCorrections = this.m_bSupports3DCorrections
             };
         }
 

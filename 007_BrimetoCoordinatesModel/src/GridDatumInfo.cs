@@ -53,7 +53,9 @@ namespace Brimeto.Coordinates.Model
                 ReferenceGlobalFrameID = this.ReferenceGlobalFrameID,
                 LatitudeShiftGridFileName = this.LatitudeShiftGridFileName,
                 LongitudeShiftGridFileName = this.LongitudeShiftGridFileName,
-                HeightShiftGridFileName = this.HeightShiftGridFileName
+                HeightShiftGridFileName = this.HeightShiftGridFileName,
+                m_bSupports2DCorrections = this.m_bSupports2DCorrections,
+                m_bSupports3DCorrections = this.m_bSupports3DCorrections
             };
         }
 

@@ -83,6 +83,8 @@ namespace Seltevel.Tests
             grid.LongitudeShiftGridFileName = "nad.los";
             Assert.True(grid.IsValid);
             Assert.Equal(grid, new GridDatumInfo { EllipseA = 6378137, EllipseInverseFlat = 298.257223563, LatitudeShiftGridFileName = "NAD.LAS", LongitudeShiftGridFileName = "nad" });
+            grid.m_bSupports2DCorrections = true;
+            Assert.True(((GridDatumInfo)grid.Clone()).m_bSupports2DCorrections);
         }
 
         [Fact]
@@ -92,7 +94,8 @@ namespace Seltevel.Tests
             {
                 DatumInfo = MolodenskyDatumInfo.Wgs84Molodensky,
                 ZoneInfo = new ZoneInfo { ZoneType = ZoneType.TransverseMercatorZone, ZoneSystemId = 7, OriginLatitude = 0, OriginLongitude = 3, OriginNorth = 0, OriginEast = 500000, OriginScale = 0.9996 },
-                GeoidInfo = new GeoidX { GeoidName = "EGM96" }
+                GeoidInfo = new GeoidX { GeoidName = "EGM96" },
+                PlaneUnitToMetersMultiplier = 0.3048, PlaneUnitName = "International foot"
             };
             Assert.False(system.IsGeographicSystem);
             Assert.True(system.IsOrthometric);
@@ -102,6 +105,8 @@ namespace Seltevel.Tests
             Assert.False(geographic.IsOrthometric);
             Assert.True(geographic.ZoneInfo.IsNullZone);
             Assert.Equal(system.DatumInfo, geographic.DatumInfo);
+            Assert.Equal(0.3048, geographic.PlaneUnitToMetersMultiplier);
+            Assert.Equal("International foot", geographic.PlaneUnitName);
             Assert.False(system.IsGeographicSystem);
 
             system.ZoneInfo.OriginScale = null;
