@@ -75,10 +75,16 @@ namespace Brimeto.Coordinates.Model
         {
             var hashCode = -1720046298;
             hashCode = hashCode * -1521134295 + base.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(this.LatitudeShiftGridFileName);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(this.LongitudeShiftGridFileName);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(this.HeightShiftGridFileName);
+            hashCode = hashCode * -1521134295 + GridFileNameHash(this.LatitudeShiftGridFileName);
+            hashCode = hashCode * -1521134295 + GridFileNameHash(this.LongitudeShiftGridFileName);
+            hashCode = hashCode * -1521134295 + GridFileNameHash(this.HeightShiftGridFileName);
             return hashCode;
+        }
+
+        private static int GridFileNameHash(string fileName)
+        {
+            var name = Path.GetFileNameWithoutExtension(fileName);
+            return name == null ? 0 : System.StringComparer.InvariantCultureIgnoreCase.GetHashCode(name);
         }
     }
 }
