@@ -33,7 +33,8 @@ namespace Brimeto.Coordinates.Model
 
         public override int GetHashCode()
         {
-            return base.GetHashCode() * -1521134295 + (this.RtdFileName?.ToLowerInvariant().GetHashCode() ?? 0);
+            var name = Path.GetFileNameWithoutExtension(this.RtdFileName);
+            return base.GetHashCode() * -1521134295 + (name == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(name));
         }
     }
 }
