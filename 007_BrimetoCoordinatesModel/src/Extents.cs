@@ -131,10 +131,6 @@ namespace Brimeto.Coordinates.Model
         public override int GetHashCode()
         {
             var hashCode = 259173628;
-            hashCode = hashCode * -1521134295 + this.MinLat.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.MinLon.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.MaxLat.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.MaxLon.GetHashCode();
             return hashCode;
         }
 

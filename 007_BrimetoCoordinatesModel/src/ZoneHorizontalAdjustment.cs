@@ -71,12 +71,6 @@ namespace Brimeto.Coordinates.Model
         public override int GetHashCode()
         {
             int hashCode = 1290735118;
-            hashCode = hashCode * -1521134295 + this.OriginNorth.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.OriginEast.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.TranslationNorth.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.TranslationEast.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.Rotation.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.Scale.GetHashCode();
             return hashCode;
         }
     }

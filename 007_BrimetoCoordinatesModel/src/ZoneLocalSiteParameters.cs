@@ -157,12 +157,9 @@ namespace Brimeto.Coordinates.Model
         public override int GetHashCode()
         {
             int hashCode = 1848903807;
-            hashCode = hashCode * -1521134295 + this.NorthingOffset.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.EastingOffset.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.GroundScalefactor.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<double?>.Default.GetHashCode(this.LocationLatitude);
-            hashCode = hashCode * -1521134295 + EqualityComparer<double?>.Default.GetHashCode(this.LocationLongitude);
-            hashCode = hashCode * -1521134295 + EqualityComparer<double?>.Default.GetHashCode(this.LocationHeight);
+            hashCode = hashCode * -1521134295 + this.LocationLatitude.HasValue.GetHashCode();
+            hashCode = hashCode * -1521134295 + this.LocationLongitude.HasValue.GetHashCode();
+            hashCode = hashCode * -1521134295 + this.LocationHeight.HasValue.GetHashCode();
             hashCode = hashCode * -1521134295 + EqualityComparer<bool?>.Default.GetHashCode(this.IsGroundScaleFactorComputed);
             return hashCode;
         }

@@ -113,11 +113,6 @@ namespace Brimeto.Coordinates.Model
         public override int GetHashCode()
         {
             int hashCode = -484162482;
-            hashCode = hashCode * -1521134295 + this.ConstantAdjustment.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.OriginEast.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.OriginNorth.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.SlopeEast.GetHashCode();
-            hashCode = hashCode * -1521134295 + this.SlopeNorth.GetHashCode();
             return hashCode;
         }
     }
