@@ -703,6 +703,7 @@ namespace Seltevel.Attachments
                     {
                         attachment.Progress = null;
                         attachment.Status = File.Exists(attachment.Path) ? LocalFileStatus.Current : LocalFileStatus.Pull;
+                        t.GetAwaiter().GetResult();
                     });
             }
             catch (Exception e)
