@@ -186,6 +186,7 @@ namespace Seltevel.Attachments
             if (fileSync != null)
                 await fileSync.PullAsync(Host, CancellationToken.None);
 
+            this.ProjectFiles.Clear();
             this.ProjectFiles.AddRange(this.Load(fileDeps?.ToArray()));
             this.ProjectFiles.AddRange(this.Load(datafile?.Split(',')));
             this.ProjectFiles.AddRange(this.Load(wmsLibrary?.Split(',')));
