@@ -39,6 +39,7 @@ namespace Seltevel.Attachments
             var rootFolderLists = new ConnectFilesUI(options.temp,false,false,false);
             ProjectFiles = options.ProjFiles;
             LinkedFiles = options.LinkedFile;
+            LinkedConnectFiles = new List<ConnectFilesUI>();
             SetConnectFilesUI(options?.temp, rootFolderLists,options.canPairMapFiles, options.canLinkAllFiles);
             linkedConnectFiles = LinkedConnectFiles;
 
