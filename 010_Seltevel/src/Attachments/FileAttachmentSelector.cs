@@ -160,7 +160,8 @@ namespace Seltevel.Attachments
                 }
             }
 
-            AddWithoutConflictChecks(attachment);
+            if (attachment != null)
+                AddWithoutConflictChecks(attachment);
 
             return attachment;
         }
