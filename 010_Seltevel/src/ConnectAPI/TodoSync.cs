@@ -46,6 +46,11 @@ namespace Seltevel.ConnectAPI
                 }
 
                 var todo = storage.Todos.Get(todoId);
+                if (todo == null || currentUser == null)
+                {
+                    return "READ";
+                }
+
                 if (todo.CreatedBy.Identifier == currentUser.Identifier)
                 {
                     return "FULL_ACCESS";
