@@ -413,12 +413,12 @@ namespace Seltevel.CoordinateSystemUI
                 Validate(value, MinInverseFlattening, MaxInverseFlattening);
                 if (DatumInfo?.GlobalEllipseInverseFlat != null)
                 {
-                    DatumInfo.GlobalEllipseInverseFlat = value.Value;
+                    DatumInfo.GlobalEllipseInverseFlat = value ?? MISSING_VALUE;
                 }
 
                 else if (DatumInfo?.EllipseInverseFlat != null)
                 {
-                    DatumInfo.EllipseInverseFlat = value.Value;
+                    DatumInfo.EllipseInverseFlat = value ?? MISSING_VALUE;
                 }
 
                 RaisePropertyChanged("GlobalEllipsoidFlattening");
