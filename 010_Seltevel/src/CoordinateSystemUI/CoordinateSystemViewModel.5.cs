@@ -465,14 +465,16 @@ namespace Seltevel.CoordinateSystemUI
 
                         ZoneLocalSiteParametersGroundScalefactor = Double.IsEqual(scaleFactor, 0) ? 1 : (double)(1 / scaleFactor);
                     }
-                    IsBusy = false;
                 }
                 catch (Exception ex)
                 {
                     log.Error("Failed to recompute Ground Scale Factor", ex);
                 }
+                finally
+                {
+                    IsBusy = false;
+                }
             });
-            IsBusy = false;
             return computeGroundScaleFactorTask;
         }
 
