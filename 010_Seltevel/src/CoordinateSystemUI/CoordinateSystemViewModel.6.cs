@@ -100,8 +100,8 @@ namespace Seltevel.CoordinateSystemUI
 
         private async Task InitMapSituation()
         {
-            if (ZoneInfo?.Extents != null && ZoneInfo.OriginLongitude != null && ZoneInfo.OriginLongitude > 0 &&
-                ZoneInfo.OriginLatitude != null && ZoneInfo.OriginLatitude > 0)
+            if (ZoneInfo?.Extents != null && ZoneInfo.OriginLongitude != null && ZoneInfo.OriginLongitude != 0 &&
+                ZoneInfo.OriginLatitude != null && ZoneInfo.OriginLatitude != 0)
             {
                 MapCenter = new Location {Longitude = ZoneInfo.OriginLongitude.Value, Latitude = ZoneInfo.OriginLatitude.Value};
                 MapZoomLevel = 10;
@@ -124,12 +124,18 @@ namespace Seltevel.CoordinateSystemUI
         private async Task<string> CreateXmlCoordinateSystem()
         {
             IsBusy = true;
+            try
+            {
             var coodinatesystemDefinition = GetCoordinateSystemDefinition();
 #pragma warning disable CS0436 // Type conflicts with imported type
             var response = await coordinatesAPIClient.CreateAsync(coodinatesystemDefinition.CoordinateSystem);
 #pragma warning restore CS0436 // Type conflicts with imported type
-            IsBusy = false;
             return response?.CoordinateSystem.Id;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         public Task UpdateSuggestedTransformations(bool doSearch, double? searchLat = null, double? searchLon = null)
@@ -190,6 +196,7 @@ namespace Seltevel.CoordinateSystemUI
                     SearchProgress?.Dispose();
                     SearchProgress = null;
                 });
+                t.GetAwaiter().GetResult();
             });
         }
     }
