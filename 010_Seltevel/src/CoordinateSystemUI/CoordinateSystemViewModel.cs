@@ -426,7 +426,7 @@ namespace Seltevel.CoordinateSystemUI
 
                 if (DatumInfo?.EllipseInverseFlat != null)
                 {
-                    DatumInfo.EllipseInverseFlat = (double)value;
+                    DatumInfo.EllipseInverseFlat = value ?? MISSING_VALUE;
                 }
 
                 RaisePropertyChanged("LocalEllipsoidFlattening");
