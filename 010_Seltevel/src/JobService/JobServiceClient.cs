@@ -273,7 +273,7 @@ namespace Seltevel.JobService
             {
                 log.Error("Failed to get job attachment", ex);
             }
-            return null;
+            return Task.FromResult<JobAttachmentResponse>(null);
         }
 
         public Task<List<JobAttachmentResponse>> GetProjectFilesList(string[] fileIds, string projectId)
@@ -308,7 +308,7 @@ namespace Seltevel.JobService
             {
                 log.Error("Failed to get project files list", ex);
             }
-            return null;
+            return Task.FromResult<List<JobAttachmentResponse>>(null);
         }
 
         public async Task<bool> DownloadFileAsync(string filePath, string downloadUrl)
@@ -655,7 +655,7 @@ namespace Seltevel.JobService
                 List<Task> task = new List<Task>();
                 if (param.IncludeJobFiles)
                 {
-                    var jobAttachments = await GetJobAttachmentsList(param.JobTrnId, GetProjectTrnId(param.ProjectId, param.Location));
+                    var jobAttachments = await GetJobAttachmentsList(param.JobTrnId, GetProjectTrnId(param.ProjectId, param.Location)) ?? new List<JobAttachmentResponse>();
 
                     if (param.LinkedFiles != null)
                     {
@@ -699,7 +699,7 @@ namespace Seltevel.JobService
                         var projFilesIds = (param.LinkedFiles as JArray).Select(x => x.ToString()).ToArray();
                         if (projFilesIds.Length > 0)
                         {
-                            linkedFilesList = await GetProjectFilesList(projFilesIds, GetProjectTrnId(param.ProjectId, param.Location));
+                            linkedFilesList = await GetProjectFilesList(projFilesIds, GetProjectTrnId(param.ProjectId, param.Location)) ?? new List<JobAttachmentResponse>();
                         }
                     }
 
