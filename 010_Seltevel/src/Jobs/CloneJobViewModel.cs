@@ -22,6 +22,7 @@ namespace Seltevel.Jobs
         public CloneJobViewModel(IApplicationState applicationState)
         {
             this.applicationState = applicationState;
+            SelectedStatus = Statuses.First();
         }
 
         public Dictionary<string, string> Statuses => new Dictionary<string, string>
