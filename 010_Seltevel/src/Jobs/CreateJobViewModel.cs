@@ -1564,12 +1564,17 @@ namespace Seltevel.Jobs
                     if (storeFile != null && !storeFile.Hash.Equals(updatee.Hash, StringComparison.InvariantCultureIgnoreCase))
                     {
                         store.Attachments.Unlink(JobToDo, storeFile);
-                        using (var stream = updatee.GetStream())
+                        try
                         {
-                            await storeFile.UpdateFileAsync(stream);
+                            using (var stream = updatee.GetStream())
+                            {
+                                await storeFile.UpdateFileAsync(stream);
+                            }
                         }
-
-                        store.Attachments.Link(JobToDo, storeFile);
+                        finally
+                        {
+                            store.Attachments.Link(JobToDo, storeFile);
+                        }
                     }
                 }
             }
