@@ -30,7 +30,7 @@ namespace Seltevel.Jobs
 		{
 		}
 
-		public new FxlParam FxlSelection { get; set; }
+		public new FxlParam FxlSelection { get; set; } = new FxlParam();
 
 		/// <summary>
 		/// OnSelectingFxl
