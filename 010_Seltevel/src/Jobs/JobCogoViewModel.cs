@@ -47,10 +47,10 @@ namespace Seltevel.Jobs
                 if (SetValue(ref environmentElement, value, nameof(EnvironmentElement)) && value != null)
                 {
                     if (CoordinateSystemElement != null) CoordinateSystemElement.Changed -= CoordinateSystemElement_Changed;
-                    CoordinateSystemElement.Changed += CoordinateSystemElement_Changed;
+                    if (CoordinateSystemElement != null) CoordinateSystemElement.Changed += CoordinateSystemElement_Changed;
 
                     if (DisplaySettingsElement != null) DisplaySettingsElement.Changed -= DisplaySettingsElement_Changed;
-                    DisplaySettingsElement.Changed += DisplaySettingsElement_Changed;
+                    if (DisplaySettingsElement != null) DisplaySettingsElement.Changed += DisplaySettingsElement_Changed;
 
                     SetFormatters(DisplaySettingsElement);
 
