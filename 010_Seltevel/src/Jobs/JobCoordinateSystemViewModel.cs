@@ -46,8 +46,8 @@ namespace Seltevel.Jobs
                     if (this.DisplaySettingsElement != null)
                     {
                         this.DisplaySettingsElement.Changed -= new EventHandler<XObjectChangeEventArgs>(this.DisplaySettingsElement_Changed);
+                        this.DisplaySettingsElement.Changed += new EventHandler<XObjectChangeEventArgs>(this.DisplaySettingsElement_Changed);
                     }
-                    this.DisplaySettingsElement.Changed += new EventHandler<XObjectChangeEventArgs>(this.DisplaySettingsElement_Changed);
 
                     this.SetFormatters(this.DisplaySettingsElement);
                     this.RaiseAllChanged();
@@ -398,9 +398,9 @@ namespace Seltevel.Jobs
                     nfi.NumberDecimalDigits = 10;
 
                     var groundScaleFactorS = this.CoordinateSystemElement.GetSetting("LocalSite/GroundScaleFactor");
-                    var groundScaleFactor = Convert.ToDouble(groundScaleFactorS, nfi);
+                    var groundScaleFactor = string.IsNullOrEmpty(groundScaleFactorS) ? (double?)null : Convert.ToDouble(groundScaleFactorS, nfi);
 
-                    AddItemToDisplayGroup("Ground scale factor", groundScaleFactor.ToString("N", nfi), ref items);
+                    AddItemToDisplayGroup("Ground scale factor", groundScaleFactor?.ToString("N", nfi), ref items);
                     AddItemToDisplayGroup("False easting offset", this.CoordinateSystemElement.GetSetting("LocalSite/EastingOffset"), ref items, ConversionType.eCoordinate);
                     AddItemToDisplayGroup("False northing offset", this.CoordinateSystemElement.GetSetting("LocalSite/NorthingOffset"), ref items, ConversionType.eCoordinate);
                     AddItemToDisplayGroup("Latitude", this.CoordinateSystemElement.GetSetting("LocalSite/ProjectLocationLatitude"), ref items, ConversionType.eLatitude);
@@ -1012,7 +1012,7 @@ namespace Seltevel.Jobs
                     break;
             }
 
-            if (projectionType != projectionType.NoProjection)
+            if (projectionType != projectionType.NoProjection && definition.CoordinateSystem.ZoneInfo != null)
             {
                 var shiftGridFileName = Regex.Replace(definition.CoordinateSystem.ZoneInfo.ShiftGridFileName ?? string.Empty, ".sgf", string.Empty, RegexOptions.IgnoreCase);
                 projectionElement.SetElementValue("ShiftGridFileName", shiftGridFileName);
