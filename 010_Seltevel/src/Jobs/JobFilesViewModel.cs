@@ -428,7 +428,7 @@ namespace Seltevel.Jobs
                     if (duplicateProjectFiles.Any())
                     {
                         duplicateProjectFiles.ForEach(f =>
-                            this.JobFilesSelector.Remove(this.JobFilesSelector.Files.Single(jf => jf.Path == f.Path)));
+                            this.JobFilesSelector.Remove(this.JobFilesSelector.Files.Single(jf => jf.Path.Equals(f.Path, StringComparison.InvariantCultureIgnoreCase))));
                     }
                 }
 
