@@ -93,7 +93,8 @@ namespace Seltevel.Jobs
                     RootFolder.AddFolderLocationPath(folderLocation);
                     returnFolderLocationList.Add(folderLocation);
                 }
-                RemoveDeletedJobFolderLocation(oldList, newList, brimetoProject, returnFolderLocationList);
+                if (oldList != null)
+                    RemoveDeletedJobFolderLocation(oldList, newList, brimetoProject, returnFolderLocationList);
             }
             return returnFolderLocationList;
         }
