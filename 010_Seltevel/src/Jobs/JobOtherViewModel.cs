@@ -197,7 +197,7 @@ namespace Seltevel.Jobs
 
         public string Description1
         {
-            get => JobSettingsElement.Element("Description1")?.Value;
+            get => JobSettingsElement?.Element("Description1")?.Value;
 
             set
             {
@@ -208,7 +208,7 @@ namespace Seltevel.Jobs
 
         public string Description2
         {
-            get => JobSettingsElement.Element("Description2")?.Value;
+            get => JobSettingsElement?.Element("Description2")?.Value;
 
             set
             {
@@ -310,7 +310,7 @@ namespace Seltevel.Jobs
 
         public string CSVFileName
         {
-            get => JobSettingsElement.Element("MeasuredPointCSVFileName")?.Value;
+            get => JobSettingsElement?.Element("MeasuredPointCSVFileName")?.Value;
 
             set
             {
