@@ -177,12 +177,24 @@ namespace Seltevel.Jobs
             }
 
             var downloadPath = Path.Combine(aos.CurrentProjectPath, "Jobs");
-            using (Progress = new Progress())
+            try
             {
-                Progress.Report($"Downloading {JobItem.Job.Name}...");
-                await DoDownload(downloadPath);
+                using (Progress = new Progress())
+                {
+                    Progress.Report($"Downloading {JobItem.Job.Name}...");
+                    await DoDownload(downloadPath);
+                }
             }
-            Progress = null;
+            catch (Exception ex)
+            {
+                aot.Error("Failed to download the job", ex);
+                Host.UI.ShowMessageDialog("Sorry, there was a problem downloading the job.");
+                return;
+            }
+            finally
+            {
+                Progress = null;
+            }
 
             var jobFolder = Path.Combine(downloadPath, JobItem.FolderLocation ?? string.Empty);
             var files = Directory.GetFiles(jobFolder, "*", SearchOption.AllDirectories)
@@ -197,7 +209,7 @@ namespace Seltevel.Jobs
                 return;
             }
 
-            var tbcProjectId = await GetJobAttribute(JobTodo.Identifier, SettingsData.TBCProjectId);
+            var tbcProjectId = JobTodo == null ? null : await GetJobAttribute(JobTodo.Identifier, SettingsData.TBCProjectId);
             Guid.TryParse(tbcProjectId?.Value, out var projectId);
             await Host.Invoke<TBCIPC_ClearImports>(m => m());
             await Host.Invoke<TBCIPC_AddImport>(m => m(projectId, selected));
