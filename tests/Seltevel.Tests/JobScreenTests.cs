@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using System.Xml.XPath;
 using Newtonsoft.Json.Linq;
 using Seltevel.Common.JobService.Response;
 using Seltevel.Jobs;
+using Seltevel.Jobs.JobXMLSchema;
+using Seltevel.Utils;
 using Xunit;
 
 namespace Seltevel.Tests
@@ -45,6 +48,22 @@ namespace Seltevel.Tests
                 Assert.Equal("content of photo.jpg", File.ReadAllText(Path.Combine(folder.Path, "Bridges", "Piers Files", "photo.jpg")));
                 Assert.Equal("content of design.ttm", File.ReadAllText(Path.Combine(folder.Path, "design.ttm")));
                 Assert.Contains(service.Requests, r => r.Path.EndsWith("/files/details") && r.Body.Contains("trn:file:d1"));
+            }
+        }
+
+        [Fact]
+        public void TheUnitsPageShowsAJobsMixedUnitsWithoutChangingThem()
+        {
+            using (var program = new ProgramServices())
+            {
+                var display = JobXmlTests.DefaultTemplate().XPathSelectElement("JOBFile/Environment/DisplaySettings");
+                display.SetSetting("DistanceUnits", distUnitsType.USSurveyFeet);
+                var units = program.Resolve<JobUnitsViewModel>();
+
+                units.DisplaySettingsElement = display;
+
+                Assert.Equal(distUnitsType.Metres, display.GetSetting<distUnitsType>("HeightUnits"));
+                Assert.Equal(UnitSystem.eMixed, units.SelectedUnitSystem.Key);
             }
         }
 

@@ -83,13 +83,13 @@ namespace Seltevel.Jobs
                     {
                         case distUnitsType.Metres: // metric
                         default:
-                            this.SelectedUnitSystem = this.UnitSystems.Single(ss => ss.Key == UnitSystem.eMetric);
+                            this.selectedUnitSystem = this.UnitSystems.Single(ss => ss.Key == UnitSystem.eMetric);
                             break;
                         case distUnitsType.USSurveyFeet: // US
-                            this.SelectedUnitSystem = this.UnitSystems.Single(ss => ss.Key == UnitSystem.eUS);
+                            this.selectedUnitSystem = this.UnitSystems.Single(ss => ss.Key == UnitSystem.eUS);
                             break;
                         case distUnitsType.InternationalFeet: // Imperial
-                            this.SelectedUnitSystem = this.UnitSystems.Single(ss => ss.Key == UnitSystem.eImperial);
+                            this.selectedUnitSystem = this.UnitSystems.Single(ss => ss.Key == UnitSystem.eImperial);
                             break;
                     }
 
@@ -981,7 +981,13 @@ namespace Seltevel.Jobs
                     precision = DecimalPrecision.ThirtySecond;
                 }
 
-                return this.DistancePrecisions.Single(pp => pp.Key == precision);
+                var precisions = this.DistancePrecisions;
+                if (!precisions.ContainsKey(precision))
+                {
+                    precision = DecimalPrecision.Three;
+                }
+
+                return precisions.Single(pp => pp.Key == precision);
             }
 
             set
