@@ -15,7 +15,7 @@ namespace Seltevel.Jobs.JobXMLSchema {
         
         private string timeStampField;
         
-        [System.Xml.Serialization.XmlElementAttribute("Notes", typeof(Notes))]
+        [System.Xml.Serialization.XmlArrayItemAttribute("Note", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string[] Notes {
             get {
                 return notesField;
