@@ -266,7 +266,7 @@ namespace Seltevel.Jobs.JobXMLSchema {
             }
         }
         
-        [System.Xml.Serialization.XmlElement("Notes", typeof(Notes))]
+        [System.Xml.Serialization.XmlArrayItemAttribute("Note", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string[] Notes {
             get {
                 return this.notesField;
