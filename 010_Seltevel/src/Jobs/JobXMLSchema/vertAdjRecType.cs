@@ -154,7 +154,7 @@ namespace Seltevel.Jobs.JobXMLSchema {
             }
         }
         
-        [System.Xml.Serialization.XmlElementAttribute("Notes", typeof(Notes))]
+        [System.Xml.Serialization.XmlArrayItemAttribute("Note", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string[] Notes {
             get {
                 return notesField;
