@@ -366,7 +366,7 @@ namespace Seltevel.Jobs
             {
                 using (var storage = new Storage(aos.CurrentProjectPath))
                 {
-                    jobListItems.ForEach(item => item.UpdateVisibility(searchText, IsVisibleToCurrentUser(item.Job, storage)));
+                    jobListItems?.ForEach(item => item.UpdateVisibility(searchText, IsVisibleToCurrentUser(item.Job, storage)));
                 }
 
                 ListItems.Refresh();
@@ -455,7 +455,7 @@ namespace Seltevel.Jobs
                             "Template Creation", null, new[] { "Yes", "No" }, "Yes", "No") == "Yes";
 
                         // always clear the fieldbook
-                        templateDoc.XPathSelectElement("JOBFile/Environment/FieldBook")?.RemoveNodes();
+                        templateDoc.XPathSelectElement("JOBFile/FieldBook")?.RemoveNodes();
 
                         // if template contains points and not including them then remove reductions
                         if (templateContainsPoints && !includePoints)
@@ -717,9 +717,6 @@ namespace Seltevel.Jobs
                         {
                             project = store.Project.Get();
 
-                            // Delete Project Service folder along with Job API files
-                            jobFoldersClient.DeleteFolder(item.FolderLocation);
-
                             item.JobItemResponseState.LifeState = "SOFTDELETED";
                             item.JobItemResponseState.RootDataFile = null;
                             var jobItemResponse = await jobServiceClient.UpdateJob(item.Job.JobId, jobServiceClient.GetProjectTrnId(project.Identifier, project.Location), item.Job.ETag, item.JobItemResponseState);
@@ -729,6 +726,9 @@ namespace Seltevel.Jobs
                                 System.Windows.Application.Current.Dispatcher.Invoke(() => Host.UI.ShowMessageDialog("There was a problem deleting the job. Please refresh the page and try again.", "Job Deletion Error"));
                                 return;
                             }
+
+                            // Delete Project Service folder along with Job API files
+                            jobFoldersClient.DeleteFolder(item.FolderLocation);
 
                             jobListItems.Remove(item);
                             System.Windows.Application.Current.Dispatcher.Invoke(
@@ -922,7 +922,15 @@ namespace Seltevel.Jobs
             {
                 _ = Task.Run(async () =>
                 {
-                    await DoRefresh();
+                    try
+                    {
+                        await DoRefresh();
+                    }
+                    catch (Exception ex)
+                    {
+                        aot.Warn("ToDoSync_Pulled DoRefresh problem", ex);
+                        IsLoading = false;
+                    }
                 });
             }
             catch (Exception ex)
