@@ -37,7 +37,7 @@ namespace Seltevel.Jobs
 				double totalLength = (double)values[2];
 
 
-				var divisions = (int)(totalLength / pixellength);
+				var divisions = Math.Max(0, Math.Min(folderName.Length, (int)((totalLength - 60) / pixellength) - 3));
 
 				if (fullPixelLength + 60 > totalLength)//60 for "normal padding"
 				{
@@ -47,7 +47,7 @@ namespace Seltevel.Jobs
 			}
 			catch(Exception)
 			{
-				return values;
+				return (values.Length > 0 ? values[0] as string : null) ?? string.Empty;
 			}
 		}
 
