@@ -502,7 +502,7 @@ namespace Seltevel.Jobs
                 var response = await this.jobServiceClient.GetJobDetails(this.Job.JobId, jobServiceClient.GetProjectTrnId(project.Identifier, project.Location));
                 response.Attributes["assignees"] = JToken.FromObject(Job.Assignees);
 
-                if (LinkedFilesUI.Any())
+                if (LinkedFilesUI.Any() || response.Attributes.ContainsKey("linkedFiles"))
                 {
                     UpdateJobLinkedFiles();
                     List<string> connectPointersListPerson = GetIdentifiersForAttachedFiles(string.Empty, LinkedFiles.ToArray())
