@@ -1222,6 +1222,8 @@ namespace Seltevel
             this.Host.Invoke<RefreshLogin, AuthenticationResult>(m => m())
                 .ContinueWith(async t =>
                     {
+                        try
+                        {
                         var result = await t;
                         log.Info($"After execution of refresh login - expires on: {result?.ExpiresOn.UtcDateTime.ToLocalTime()}");
                         if (result == null)
@@ -1237,8 +1239,15 @@ namespace Seltevel
                                 OnSignOut(null);
                             });
                         }
-
-                        isTokenRefreshing = false;
+                        }
+                        catch (Exception ex)
+                        {
+                            log.Error("Refresh login failed", ex);
+                        }
+                        finally
+                        {
+                            isTokenRefreshing = false;
+                        }
                     });
         }
 
