@@ -102,6 +102,7 @@ namespace Seltevel.OtherAPIs
                             await response.Content.CopyToAsync(localStream).ContinueWith((copyTask) =>
                             {
                                 localStream.Close();
+                                copyTask.GetAwaiter().GetResult();
                             }).ConfigureAwait(false);
                         }
                     }
@@ -140,7 +141,12 @@ namespace Seltevel.OtherAPIs
             {
                 await GetAllStyleSheets();
             }
-            return this.styleSheetCollection["Pipelines"].Where(i => i.Name.Contains("Pipelines_")).ToList();
+            ObservableCollection<StyleSheetFiles> pipelineSheets;
+            if (!this.styleSheetCollection.TryGetValue("Pipelines", out pipelineSheets))
+            {
+                return new List<StyleSheetFiles>();
+            }
+            return pipelineSheets.Where(i => i.Name.Contains("Pipelines_")).ToList();
         }
         
     }
