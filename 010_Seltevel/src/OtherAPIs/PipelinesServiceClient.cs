@@ -199,7 +199,7 @@ namespace Seltevel.OtherAPIs
                         if (result.StatusCode == HttpStatusCode.OK || result.StatusCode == HttpStatusCode.NotModified)
                         {
                             var localStream = new FileStream(downloadPath, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
-                            await result.Content.CopyToAsync(localStream).ContinueWith(copyTask => localStream.Close()).ConfigureAwait(false);
+                            await result.Content.CopyToAsync(localStream).ContinueWith(copyTask => { localStream.Close(); copyTask.GetAwaiter().GetResult(); }).ConfigureAwait(false);
                         }
                         result.EnsureSuccessStatusCode();
                     }
@@ -225,7 +225,7 @@ namespace Seltevel.OtherAPIs
                         if (result.StatusCode == HttpStatusCode.OK || result.StatusCode == HttpStatusCode.NotModified)
                         {
                             var localStream = new FileStream(downloadPath, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
-                            await result.Content.CopyToAsync(localStream).ContinueWith(copyTask => localStream.Close()).ConfigureAwait(false);
+                            await result.Content.CopyToAsync(localStream).ContinueWith(copyTask => { localStream.Close(); copyTask.GetAwaiter().GetResult(); }).ConfigureAwait(false);
                         }
                         result.EnsureSuccessStatusCode();
                     }
