@@ -146,6 +146,7 @@ namespace Seltevel.OtherAPIs
                                         await fileResponse.Content.CopyToAsync(localStream).ContinueWith((copyTask) =>
                                         {
                                             localStream.Close();
+                                            copyTask.GetAwaiter().GetResult();
                                         }).ConfigureAwait(false);
 
                                         return File.Exists(outputPath) && new FileInfo(outputPath).Length > 0;
@@ -197,6 +198,7 @@ namespace Seltevel.OtherAPIs
                                         await fileResponse.Content.CopyToAsync(localStream).ContinueWith((copyTask) =>
                                         {
                                             localStream.Close();
+                                            copyTask.GetAwaiter().GetResult();
                                         }).ConfigureAwait(false);
 
                                         return true;
@@ -285,6 +287,7 @@ namespace Seltevel.OtherAPIs
                                         await fileResponse.Content.CopyToAsync(localStream).ContinueWith((copyTask) =>
                                         {
                                             localStream.Close();
+                                            copyTask.GetAwaiter().GetResult();
                                         }).ConfigureAwait(false);
 
                                         return true;
@@ -327,6 +330,7 @@ namespace Seltevel.OtherAPIs
                             await response.Content.CopyToAsync(localStream).ContinueWith((copyTask) =>
                             {
                                 localStream.Close();
+                                copyTask.GetAwaiter().GetResult();
                             }).ConfigureAwait(false);
                         }
                     }
