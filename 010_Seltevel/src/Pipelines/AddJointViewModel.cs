@@ -239,7 +239,9 @@ namespace Seltevel.Pipelines
                             if (yy == null)
                                 return;
                             yy.ForEach(list=> {
-                                fxlTallyList.Add(list?.Attribute("Name")?.Value?.ToLowerInvariant(), list?.Elements(fxl + "ListItems")?.Elements(fxl + "Item")?.ToList()?.Select(x=>x.Value)?.ToList());
+                                var listName = list?.Attribute("Name")?.Value?.ToLowerInvariant();
+                                if (listName != null && !fxlTallyList.ContainsKey(listName))
+                                    fxlTallyList.Add(listName, list?.Elements(fxl + "ListItems")?.Elements(fxl + "Item")?.ToList()?.Select(x=>x.Value)?.ToList());
                             });
                         }
                     });
