@@ -58,8 +58,9 @@ namespace Seltevel.Pipelines
                     }
                     if (-1 != lengthFieldIndex)
                     {
-                        thisFields.RemoveAt(lengthFieldIndex);
-                        existingFields.RemoveAt(lengthFieldIndex);
+                        int adjustedLengthFieldIndex = (-1 != uniqueIDFieldIndex && lengthFieldIndex > uniqueIDFieldIndex) ? lengthFieldIndex - 1 : lengthFieldIndex;
+                        thisFields.RemoveAt(adjustedLengthFieldIndex);
+                        existingFields.RemoveAt(adjustedLengthFieldIndex);
                     }
                     match = string.Join("", thisFields).Replace(" ", "").Equals(string.Join("", existingFields).Replace(" ", ""), StringComparison.InvariantCultureIgnoreCase);
                 }
