@@ -429,13 +429,16 @@ namespace Seltevel.Pipelines
                                                  jointIDTallyFieldIndex;
 
                         int fieldIndex = 0;
-                        tallyHeaders.ForEach((h) =>
+                        if (!JointsDataGrid.Columns.Any(c => "Position".Equals(c.Header)))
                         {
-                            // initialize grid columns
-                            JointsDataGrid.Columns.Add(new DataGridTextColumn { Header = (h), Binding = new Binding($"[{fieldIndex++}]") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged }, CellStyle = JointsDataGrid.FindResource("txtCellStyle") as System.Windows.Style });
-                        });
+                            tallyHeaders.ForEach((h) =>
+                            {
+                                // initialize grid columns
+                                JointsDataGrid.Columns.Add(new DataGridTextColumn { Header = (h), Binding = new Binding($"[{fieldIndex++}]") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged }, CellStyle = JointsDataGrid.FindResource("txtCellStyle") as System.Windows.Style });
+                            });
 
-                        JointsDataGrid.Columns.Add(new DataGridTextColumn { Header = ("Position"), Binding = new Binding($"[{fieldIndex++}]"), IsReadOnly = true, CellStyle = JointsDataGrid.FindResource("txtCellStyle") as System.Windows.Style });
+                            JointsDataGrid.Columns.Add(new DataGridTextColumn { Header = ("Position"), Binding = new Binding($"[{fieldIndex++}]"), IsReadOnly = true, CellStyle = JointsDataGrid.FindResource("txtCellStyle") as System.Windows.Style });
+                        }
 
                         existingJoints = new List<JointItem>();
                         if (joints?.Any() ?? false)
@@ -1038,12 +1041,12 @@ namespace Seltevel.Pipelines
                 });
 
                 var candidates = jointMappings.Where(mm => !mm.IsCutoutWeld).ToArray();
-                var jointIDs = this.existingJoints.Where(jj => !string.IsNullOrEmpty(jj.Fields[jointIDTallyFieldIndex])).Select(jj => jj.Fields[jointIDTallyFieldIndex].ToLowerInvariant()).Union(this.Joints.Select(jj => jj.Fields[jointIDTallyFieldIndex].ToLowerInvariant())).ToArray();
+                var jointIDs = -1 == jointIDTallyFieldIndex ? null : this.existingJoints.Where(jj => !string.IsNullOrEmpty(jj.Fields[jointIDTallyFieldIndex])).Select(jj => jj.Fields[jointIDTallyFieldIndex].ToLowerInvariant()).Union(this.Joints.Select(jj => jj.Fields[jointIDTallyFieldIndex].ToLowerInvariant())).ToArray();
                 var duplicateMappingIDs = candidates.GroupBy(mm => mm.MappingID.ToLowerInvariant()).Where(grp => grp.Count() > 1).Select(grp => grp.Key).ToArray();
                 var missingJointBehinds = candidates.Where(mm => string.IsNullOrEmpty(mm.JointBehind) && mm.Method == "Weld").ToArray();
                 var missingJointAheads = candidates.Where(mm => string.IsNullOrEmpty(mm.JointAhead) && mm.Method == "Weld").ToArray();
-                var unknownJointBehinds = candidates.Where(mm => !string.IsNullOrEmpty(mm.JointBehind) && !jointIDs.Contains(mm.JointBehind?.ToLowerInvariant())).ToArray();
-                var unknownJointAheads = candidates.Where(mm => !string.IsNullOrEmpty(mm.JointAhead) && !jointIDs.Contains(mm.JointAhead?.ToLowerInvariant())).ToArray();
+                var unknownJointBehinds = candidates.Where(mm => jointIDs != null && !string.IsNullOrEmpty(mm.JointBehind) && !jointIDs.Contains(mm.JointBehind?.ToLowerInvariant())).ToArray();
+                var unknownJointAheads = candidates.Where(mm => jointIDs != null && !string.IsNullOrEmpty(mm.JointAhead) && !jointIDs.Contains(mm.JointAhead?.ToLowerInvariant())).ToArray();
                 var duplicateJointBehinds = candidates.Where(mm => !string.IsNullOrEmpty(mm.JointBehind) && "Weld" == mm.Method).GroupBy(mm => mm.JointBehind.ToLowerInvariant()).Where(grp => grp.Count() > 1).ToDictionary(ks => ks.Key, vs => vs.ToArray());
                 var duplicateJointAheads = candidates.Where(mm => !string.IsNullOrEmpty(mm.JointAhead) && "Weld" == mm.Method).GroupBy(mm => mm.JointAhead.ToLowerInvariant()).Where(grp => grp.Count() > 1).ToDictionary(ks => ks.Key, vs => vs.ToArray());
 
@@ -1231,7 +1234,7 @@ namespace Seltevel.Pipelines
             {
                 IEnumerable<JointItem> invalidIDs = existingJoints.Where(jj => string.IsNullOrEmpty(jj[jointIDTallyFieldIndex]));
                 IEnumerable<JointItem> duplicateJointIDs = existingJoints.Except(invalidIDs).GroupBy(jj => jj[jointIDTallyFieldIndex].ToLowerInvariant()).Select(g => g.Last());
-                saves = duplicateJointIDs.Concat(invalidIDs).OrderBy(e => e.Ordinal).Select((j) => new Joint() { Ordinal = j.Ordinal, TallyFields = j.Fields, IdxData = this.existingIdxItems != null && this.existingIdxItems.ContainsKey(j.Fields[jointIDTallyFieldIndex]) ? this.existingIdxItems[j.Fields[jointIDTallyFieldIndex]] : null }).OrderBy(s => s.Ordinal).ToList();
+                saves = duplicateJointIDs.Concat(invalidIDs).OrderBy(e => e.Ordinal).Select((j) => new Joint() { Ordinal = j.Ordinal, TallyFields = j.Fields, UpdateUTC = j.UpdateUTC, IdxData = this.existingIdxItems != null && this.existingIdxItems.ContainsKey(j.Fields[jointIDTallyFieldIndex]) ? this.existingIdxItems[j.Fields[jointIDTallyFieldIndex]] : null }).OrderBy(s => s.Ordinal).ToList();
             }
             return saves;
         }
@@ -1247,7 +1250,7 @@ namespace Seltevel.Pipelines
                     {
                         if (mapping.LastSavedItem != null)
                         {
-                            var existingMapping = saves.Single(mm => mm.Fields[0].Equals(mapping.LastSavedItem.Fields[0], StringComparison.InvariantCultureIgnoreCase));
+                            var existingMapping = saves.Last(mm => mm.Fields[0].Equals(mapping.LastSavedItem.Fields[0], StringComparison.InvariantCultureIgnoreCase));
                             existingMapping.Fields = mapping.Fields;
                             existingMapping.UpdateUTC = mapping.UpdateUTC;
                         }
@@ -1459,7 +1462,7 @@ namespace Seltevel.Pipelines
                     return true;
                 }
 
-                if (this.RevalidatePending) { return false; }
+                if (!this.RevalidatePending) { return false; }
 
                 //otherwise, 
                 confirmation = Host.UI.ShowMessageDialog("Discard changes?", null, "Geometry.Alert", new[] { "Yes", "No" }, "No", "No");
