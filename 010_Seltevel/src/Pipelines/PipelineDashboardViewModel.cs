@@ -247,7 +247,7 @@ namespace Seltevel.Pipelines
                             Fields = jj.TallyFields, 
                             UpdateUTC = jj.UpdateUTC.Value,
                             IsChecked = ValidateStatusFlag(jj.IdxData),
-                            Position = GetPositionFromIdx(existingIdxItems, jj.TallyFields[jointIDTallyFieldIndex])
+                            Position = GetPositionFromIdx(existingIdxItems, jointIDTallyFieldIndex >= 0 ? jj.TallyFields[jointIDTallyFieldIndex] : string.Empty)
                         };
                         this.joints.Add(item);
                     });
@@ -1133,8 +1133,10 @@ namespace Seltevel.Pipelines
 
                     await ValidateAllJointMappings();
                     this.IsJointMappingChecked = HasInvalidJointMappings;
-                    ToggleShowOnlyInvalidMappings(this.IsJointMappingChecked);
-                });
+                    Application.Current.Dispatcher.Invoke(() => ToggleShowOnlyInvalidMappings(this.IsJointMappingChecked));
+                })
+                .Unwrap()
+                .ContinueWith(t => t.LogErrors(ApplicationLog, "PipelineDashboardViewModel.Initialize fault"));
         }
 
         private async Task DoInit()
@@ -1231,6 +1233,7 @@ namespace Seltevel.Pipelines
             catch (Exception x)
             {
                 ApplicationLog.Error("Problem saving joint edits from dashboard", x);
+                throw;
             }
 
             return haveEdits;
@@ -1282,6 +1285,7 @@ namespace Seltevel.Pipelines
             catch (Exception x)
             {
                 ApplicationLog.Error("Problem saving joint mapping edits from dashboard", x);
+                throw;
             }
 
             return haveEdits;
@@ -1417,7 +1421,16 @@ namespace Seltevel.Pipelines
             {
                 await commandMutex.WaitAsync();
 
-                await SaveEdits();
+                try
+                {
+                    await SaveEdits();
+                }
+                catch
+                {
+                    ChangeProgress(null);
+                    commandMutex.Release();
+                    throw;
+                }
 
                 ChangeProgress($"Regenerating primary tally files for {Pipeline.Name}...");
                 
