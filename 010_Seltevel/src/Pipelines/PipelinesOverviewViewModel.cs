@@ -59,9 +59,16 @@ namespace Seltevel.Pipelines
 
 			IsLoading = true;
 
-			await RenameToPrimaryTallyFolder();
+			try
+			{
+				await RenameToPrimaryTallyFolder();
 
-			await LoadOverview();
+				await LoadOverview();
+			}
+			finally
+			{
+				IsLoading = false;
+			}
 		}
 
 		[CommandHandler]
@@ -418,6 +425,7 @@ namespace Seltevel.Pipelines
 			catch (Exception ex)
 			{
 				aot.Error("Problem updating pipeline master files", ex);
+				success = false;
 			}
 
 			return success;
