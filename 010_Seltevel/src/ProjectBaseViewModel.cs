@@ -160,6 +160,8 @@ namespace Seltevel
         protected async Task<AddOrUpdateFilesResult> AddOrUpdateAndTagFiles(Progress progress, IEnumerable<TaggedFile> taggedFiles, string connectPath = "Configuration", bool checkInConnectPathAlone = false)
         {
             await addMutex.WaitAsync().ConfigureAwait(false);
+            try
+            {
 
             await fileSync.PullAsync(Host, CancellationToken.None);
 
@@ -190,12 +192,15 @@ namespace Seltevel
                 }
             }
 
-            addMutex.Release();
-
             if (changedSettings.Any())
                 Host.Invoke<ProjectSetup_FilesChangedExternally>(m => m(this, changedSettings));
 
             return fileSaveResult;
+            }
+            finally
+            {
+                addMutex.Release();
+            }
         }
 
         protected async Task<AddOrUpdateFilesResult> AddOrUpdateFiles(Progress progress, IEnumerable<TaggedFile> taggedFiles, string connectPath = "Configuration", bool checkInConnectPathAlone = false)
@@ -365,7 +370,7 @@ namespace Seltevel
                             var storeFile = store.Files.Where(vv => vv.Type == "File" && vv.Id == deletion.Id && vv.Name.Equals(deletion.Name, StringComparison.InvariantCultureIgnoreCase))
                                 .GroupBy(vv => vv.Name, (key, grouping) => grouping.MaxBy(groupItems => groupItems.Revision ?? 1)).FirstOrDefault();
 
-                            if (storeFile != null)
+                            if (storeFile != null && items.Contains(storeFile.Identifier))
                             {
                                 var failedToDelete = storeFile.TryRemoveAllContent();
                                 LogFailedDeleteFiles(failedToDelete);
