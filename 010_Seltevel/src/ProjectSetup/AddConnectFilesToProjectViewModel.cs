@@ -171,6 +171,8 @@ namespace Seltevel.ProjectSetup
             {
                 if (parameter is ConnectFiles param)
                 {
+                    try
+                    {
                     using (Storage store = new Storage(AppSettings.CurrentProjectPath))
                     {
                         this.Progress = new Progress();
@@ -186,6 +188,15 @@ namespace Seltevel.ProjectSetup
                             Host.Invoke<ProjectSetup_FilesChangedExternally>(m => m(this, new List<SettingsData>() { SettingsItem }));
 
                         }
+                        this.Progress = null;
+                    }
+                    }
+                    catch (Exception exception)
+                    {
+                        Debug.Error("Failed to delete connect file...", exception);
+                    }
+                    finally
+                    {
                         this.Progress = null;
                     }
                 }
@@ -292,7 +303,7 @@ namespace Seltevel.ProjectSetup
                 }
                 else
                 {
-                    string pattern = searchText.Replace("*", ".*");
+                    string pattern = Regex.Escape(searchText).Replace(@"\*", ".*");
                     ConnectFilesItemSource = projectFoldersClient.RootFolder.Filter(x => Regex.Match(x.DisplayName, pattern, RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant).Success)?.SubFolders;
                 }
             }
