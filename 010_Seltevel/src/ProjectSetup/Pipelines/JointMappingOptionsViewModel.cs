@@ -364,7 +364,7 @@ namespace Seltevel.ProjectSetup.Pipelines
             {
                 if (Options.CustomWeldFields?.Any() == true)
                 {
-                    foreach (var weldField in WeldFields.Where(weldField => Options.CustomWeldFields.Any(weld => weldField.Title.ToUpperInvariant().Contains(weld.ToUpperInvariant()))))
+                    foreach (var weldField in WeldFields.Where(weldField => Options.CustomWeldFields.Any(weld => weldField.Title.ToUpperInvariant() == weld.ToUpperInvariant())))
                     {
                         weldField.IsSelected = true;
                     }
@@ -380,7 +380,7 @@ namespace Seltevel.ProjectSetup.Pipelines
                 if (Options.CustomBendFields?.Any() == true)
                 {
                     foreach (var weldField in BendFields.Where(ff => Options.CustomBendFields
-                    .Any(f => ff.Title.ToUpperInvariant().Contains(f.ToUpperInvariant()))))
+                    .Any(f => ff.Title.ToUpperInvariant() == f.ToUpperInvariant())))
                     {
                         weldField.IsSelected = true;
                     }
