@@ -436,6 +436,8 @@ namespace Seltevel.ProjectSetup.Pipelines
         {
             ComputeCoverDataTable = null;
 
+            try
+            {
             if (IsCoverDefMethodCsvFile)
             {
                 var filePath = ViewParam.ComputeCoverOptions.CoverFilePath;
@@ -465,6 +467,12 @@ namespace Seltevel.ProjectSetup.Pipelines
                         }
                     }
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                ComputeCoverDataTable = null;
+                logger.Error("PipelineOptionsViewModel.SetComputeCoverDataTable fault", ex);
             }
 
             App.Current.Dispatcher.Invoke(() =>
