@@ -321,7 +321,10 @@ namespace Seltevel.ProjectSetup.Pipelines
                     RaisePropertyChanged(nameof(PipelineSelection));
                     RaisePropertyChanged(nameof(IsNewPipeline));
 
-                    pipelineSelection.ID = await DoSavePipeline(pipeline, true);
+                    var savedID = await DoSavePipeline(pipeline, true);
+                    if (savedID == pipeline.ID)
+                        return;
+                    pipelineSelection.ID = savedID;
                     RaisePropertyChanged(nameof(JointMappingOptionsViewParam));
 
                     //Save pipeline setting in Drive
@@ -365,8 +368,8 @@ namespace Seltevel.ProjectSetup.Pipelines
                         await AddOrUpdateAndTagFiles(p, new[] {
                             new TaggedFile
                             {
-                                Name = SelectedFxlFile.Name,
-                                FilePath = SelectedFxlFile.Path,
+                                Name = Path.GetFileName(path),
+                                FilePath = path,
                                 Settings = new SettingsData[] { new SettingsData { ConnectTag = SettingsData.FeatureCodeLibrary, MultiFile = true } }
                             }
                         });
@@ -536,8 +539,10 @@ namespace Seltevel.ProjectSetup.Pipelines
         {
             Task.Run(async () =>
             {                    
+                await loadPipelineMutex.WaitAsync();
                 try
                 {
+                    if (PipelineSelection?.ID != pipelineID) return;
                     LoadingStatus = $"Loading {PipelineSelection?.Name}...";
                     if (JobXML!=null) JobXML.XPathSelectElement("JOBFile/Environment").Changed -= EnvironmentElement_Changed;
                     var pipeline = await pipelinesSvcClient.Get(pipelineID);
@@ -567,7 +572,7 @@ namespace Seltevel.ProjectSetup.Pipelines
                             InitPipelineOptions(options);
                         }
 
-                        selectedFxlFile = FxlFiles.SingleOrDefault(ff => ff.Name.Equals(options.AttributeLinkingOptions?.FeatureCodeLibraryName, StringComparison.InvariantCultureIgnoreCase));
+                        selectedFxlFile = Application.Current.Dispatcher.Invoke(() => FxlFiles.SingleOrDefault(ff => ff.Name.Equals(options?.AttributeLinkingOptions?.FeatureCodeLibraryName, StringComparison.InvariantCultureIgnoreCase)));
                         LoadFeatureDefinitions(SelectedFxlFile?.Path);
 
                         JointLinkedAttributes.ForEach(
@@ -594,6 +599,7 @@ namespace Seltevel.ProjectSetup.Pipelines
                 finally
                 {
                     IsLoading = false;
+                    loadPipelineMutex.Release();
                 }
             }
             );
@@ -1189,6 +1195,7 @@ namespace Seltevel.ProjectSetup.Pipelines
             debounceTimer.Start();
         }
         private SemaphoreSlim environmentChangeMutex = new SemaphoreSlim(1);
+        private SemaphoreSlim loadPipelineMutex = new SemaphoreSlim(1);
         private async void RespondToEnvironmentChange(object sender, EventArgs e)
         {
             if (!ProjectIsOpen)
