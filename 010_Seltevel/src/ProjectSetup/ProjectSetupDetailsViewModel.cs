@@ -239,8 +239,8 @@ namespace Seltevel.ProjectSetup
                         if (vertex[1] > bottom) bottom = vertex[1];
                     }
 
-                    topLeftCoordinates = new MapControl.Location(left, top);
-                    bottomRightCoordinates = new MapControl.Location(right, bottom);
+                    topLeftCoordinates = new MapControl.Location(top, left);
+                    bottomRightCoordinates = new MapControl.Location(bottom, right);
                 }
             }
             return (topLeftCoordinates, bottomRightCoordinates);
