@@ -149,10 +149,15 @@ namespace Seltevel.ProjectSetup
             this.RaisePropertyChanged("SaveProgress");
             this.SaveProgress.Report("Deleting ...");
 
-            if (filelist is IEnumerable<FileAttachment> files)
-                await this.RemoveDeletedFiles(this.SaveProgress, this.SettingsItems, files);
-
-            this.SaveProgress = null;
+            try
+            {
+                if (filelist is IEnumerable<FileAttachment> files)
+                    await this.RemoveDeletedFiles(this.SaveProgress, this.SettingsItems, files);
+            }
+            finally
+            {
+                this.SaveProgress = null;
+            }
         }
 
 
@@ -442,7 +447,7 @@ namespace Seltevel.ProjectSetup
                     });
 
                 await this.DoSpecialFileHandling(fileAttachment);
-            });
+            }).Unwrap();
         }
 
         #region IDisposable
