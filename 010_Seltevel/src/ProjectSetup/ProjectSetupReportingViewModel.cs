@@ -79,8 +79,18 @@ namespace Seltevel.ProjectSetup
         {
             IsSearching = true;
             Categories = null;
-            Categories = await driveViewerClient.GetReportStyleSheetsWithSections(SearchText);
-            IsSearching = false;
+            try
+            {
+                Categories = await driveViewerClient.GetReportStyleSheetsWithSections(SearchText);
+            }
+            catch (Exception e)
+            {
+                aot.Error("Loading style sheets failed", e);
+            }
+            finally
+            {
+                IsSearching = false;
+            }
         }
 
         private string searchText;
