@@ -273,10 +273,15 @@ namespace Seltevel.ProjectSetup
             if (person.Status == "ACTIVE")
             {
                 Host.Invoke<Seltevel_ProjectSave>(m => m.Invoke(true));
-
-                // User has logged in and is a member of the project - remove from project
-                await projectClient.Members.RemoveAsync(person.Identifier);
-                Host.Invoke<Seltevel_ProjectSave>(m => m.Invoke(false));
+                try
+                {
+                    // User has logged in and is a member of the project - remove from project
+                    await projectClient.Members.RemoveAsync(person.Identifier);
+                }
+                finally
+                {
+                    Host.Invoke<Seltevel_ProjectSave>(m => m.Invoke(false));
+                }
             }
 
             if (isCurrentUser)
@@ -329,8 +334,14 @@ namespace Seltevel.ProjectSetup
                         var p = storage.Project.Get();
                         var projectClient = await this.connectClient.GetProjectClientAsync(new Brimeto.Connect.Client.Models.Project { Identifier = p.Identifier, Location = p.Location });
                         Host.Invoke<Seltevel_ProjectSave>(m => m.Invoke(true));
-                        await projectClient.Members.SetRoleAsync(person.Identifier, newRoleItem.UserRoleValue);
-                        Host.Invoke<Seltevel_ProjectSave>(m => m.Invoke(false));
+                        try
+                        {
+                            await projectClient.Members.SetRoleAsync(person.Identifier, newRoleItem.UserRoleValue);
+                        }
+                        finally
+                        {
+                            Host.Invoke<Seltevel_ProjectSave>(m => m.Invoke(false));
+                        }
 
                         // Refresh the data since it was changed
                         var rs = await SyncClient.CreateAsync(this.connectClient, storage);
