@@ -119,7 +119,7 @@ namespace Seltevel.ProjectSetup
                 var project = storage.Project.Get();
                 var schedule = (DownloadSetup as ProjectSetupDownloadViewModel)?.Schedule;
 
-                if (schedule != null)
+                if (validDownload && schedule != null)
                 {
                     UserConfigHandler[project.Identifier] = schedule;
                     UserConfigHandler.SetProjectProperties(project.Identifier, project.Name, applicationState.CurrentProjectPath);
