@@ -23,7 +23,7 @@ namespace Seltevel.Team
 
             if (data.Count >= 3)
             {
-                string roleVal = string.IsNullOrEmpty(data[2].Trim()) ? "ADMIN": data[2];
+                string roleVal = string.IsNullOrEmpty(data[2].Trim()) ? "USER": data[2];
                 this.Role = UserRoleItem.GetRoleValue(roleVal, false);
             }
         }
