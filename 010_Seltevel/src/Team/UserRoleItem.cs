@@ -57,8 +57,8 @@ namespace Seltevel.Team
                 return string.Empty;
             }
 
-            var localizedAdmin = useLocalized ? Application.Current.FindResource(UserRoleTextMapping[Roles[0]])?.ToString() : Roles[0].ToLower();
-            var localizedUser = useLocalized ? Application.Current.FindResource(UserRoleTextMapping[Roles[1]])?.ToString() : Roles[1].ToLower();
+            var localizedAdmin = useLocalized ? Application.Current.FindResource(UserRoleTextMapping[Roles[0]])?.ToString()?.ToLowerInvariant() : Roles[0].ToLower();
+            var localizedUser = useLocalized ? Application.Current.FindResource(UserRoleTextMapping[Roles[1]])?.ToString()?.ToLowerInvariant() : Roles[1].ToLower();
 
             if(userRoleText.ToLowerInvariant() == localizedAdmin)
             {
