@@ -57,7 +57,7 @@ namespace Seltevel.Team
             get => this.principalCollection;
             set
             {
-                if (this.principalCollection != null)
+                if (this.principalCollection != null && this.principalCollection != value)
                 {
                     this.principalCollection.Principals.CollectionChanged -= this.Principals_CollectionChanged;
                 }
@@ -65,6 +65,11 @@ namespace Seltevel.Team
                 if (this.SetValue(ref this.principalCollection, value))
                 {
                     this.Items.Clear();
+                    if (this.principalCollection == null)
+                    {
+                        return;
+                    }
+
                     this.Items.AddRange(this.PrincipalCollection.Principals.Select(pp => new PrincipalItem() { Principal = pp, Editable = this.principalCollection.IsEditing }));
                     if (this.principalCollection.IsEditing)
                     {
@@ -127,7 +132,7 @@ namespace Seltevel.Team
         [Fusion.CommandHandler]
         public void AddPrincipal(object parameter)
         {
-            if ((!this.Matches.Any()) && (!string.IsNullOrEmpty(this.principalSearcher.SearchText)) && this.principalSearcher.SearchText.Contains("@"))
+            if ((!(this.Matches?.Any() ?? false)) && (!string.IsNullOrEmpty(this.principalSearcher.SearchText)) && this.principalSearcher.SearchText.Contains("@"))
             {
                 this.ShowInviteUserDialog(null);
             }
@@ -145,7 +150,7 @@ namespace Seltevel.Team
                         var person = storage.Persons.Get(inviteeIdentity);
                         if (person != null)
                         {
-                            this.Items.InsertBefore(new PrincipalItem() { Principal = person, Editable = this.principalCollection.IsEditing }, this.principalSearcher);
+                            this.Items.InsertBefore(new PrincipalItem() { Principal = person, Editable = this.principalCollection?.IsEditing ?? true }, this.principalSearcher);
                             this.PrincipalCollection?.Principals.Add(person);
                         }
                     }
