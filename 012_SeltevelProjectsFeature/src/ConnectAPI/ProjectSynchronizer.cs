@@ -264,6 +264,7 @@ namespace Seltevel.ProjectsFeature.ConnectAPI
                 var project = storage.Project.Get();
                 project.Address = address == null ? null : JsonConvert.SerializeObject(address);
                 project.IsModified = true;
+                storage.Project.Update(project);
                 storage.SetProjectAddress(address);
                 var remote = await SyncClient.CreateAsync(connectClient, storage).ConfigureAwait(false);
                 if (remote != null && storage.GetProjectState() != ProjectState.LocalOnly)
