@@ -23,6 +23,7 @@ namespace Seltevel.ProjectsFeature
             }
             set
             {
+                if (string.IsNullOrEmpty(value)) { Coordinates = null; return; }
                 JArray jGeom = JArray.Parse(value);
                 if (jGeom != null)
                 {

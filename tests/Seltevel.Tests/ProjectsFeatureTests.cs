@@ -147,6 +147,9 @@ namespace Seltevel.Tests
                 var read = synchronizer.GetProjectAddress(Path.Combine(desktop.ConnectStoreFolder, Path.GetFileName(path)));
                 Assert.Equal("1 Quay Street", read.Text);
                 Assert.Equal(-36.84, read.Coordinates.Single()[1]);
+
+                Assert.True(await synchronizer.UpdateAddressAsync(path, new ProjectAddress { Text = "Harbour" }));
+                Assert.Equal("Harbour", synchronizer.GetProjectAddress(path).Text);
             }
         }
 
