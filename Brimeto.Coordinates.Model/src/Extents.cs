@@ -130,8 +130,7 @@ namespace Brimeto.Coordinates.Model
         /// <returns></returns>
         public override int GetHashCode()
         {
-            var hashCode = 259173628;
-            return hashCode;
+            return 259173628;
         }
 
         /// <summary>

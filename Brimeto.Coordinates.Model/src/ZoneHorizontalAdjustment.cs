@@ -70,8 +70,7 @@ namespace Brimeto.Coordinates.Model
 
         public override int GetHashCode()
         {
-            int hashCode = 1290735118;
-            return hashCode;
+            return 1290735118;
         }
     }
 }

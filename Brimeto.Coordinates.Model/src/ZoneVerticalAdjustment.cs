@@ -112,8 +112,7 @@ namespace Brimeto.Coordinates.Model
         /// </returns>
         public override int GetHashCode()
         {
-            int hashCode = -484162482;
-            return hashCode;
+            return -484162482;
         }
     }
 }
