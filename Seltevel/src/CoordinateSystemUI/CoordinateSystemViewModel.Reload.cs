@@ -126,9 +126,9 @@ namespace Seltevel.CoordinateSystemUI
             IsBusy = true;
             try
             {
-            var coodinatesystemDefinition = GetCoordinateSystemDefinition();
+            var coordinateSystemDefinition = GetCoordinateSystemDefinition();
 #pragma warning disable CS0436 // Type conflicts with imported type
-            var response = await coordinatesAPIClient.CreateAsync(coodinatesystemDefinition.CoordinateSystem);
+            var response = await coordinatesAPIClient.CreateAsync(coordinateSystemDefinition.CoordinateSystem);
 #pragma warning restore CS0436 // Type conflicts with imported type
             return response?.CoordinateSystem.Id;
             }

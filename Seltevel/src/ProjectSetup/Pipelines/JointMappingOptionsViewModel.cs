@@ -379,10 +379,10 @@ namespace Seltevel.ProjectSetup.Pipelines
             {
                 if (Options.CustomBendFields?.Any() == true)
                 {
-                    foreach (var weldField in BendFields.Where(ff => Options.CustomBendFields
+                    foreach (var bendField in BendFields.Where(ff => Options.CustomBendFields
                     .Any(f => ff.Title.ToUpperInvariant() == f.ToUpperInvariant())))
                     {
-                        weldField.IsSelected = true;
+                        bendField.IsSelected = true;
                     }
                     _selectedBendField = BendFields.FirstOrDefault(ff => ff.IsSelected);
                 }
