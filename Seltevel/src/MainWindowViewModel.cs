@@ -1224,21 +1224,21 @@ namespace Seltevel
                     {
                         try
                         {
-                        var result = await t;
-                        log.Info($"After execution of refresh login - expires on: {result?.ExpiresOn.UtcDateTime.ToLocalTime()}");
-                        if (result == null)
-                        {
-                            Application.Current.Dispatcher.Invoke(() =>
+                            var result = await t;
+                            log.Info($"After execution of refresh login - expires on: {result?.ExpiresOn.UtcDateTime.ToLocalTime()}");
+                            if (result == null)
                             {
-                                connectivityCheckTimer.Stop();
-                                log.Info("Connectivity timer stopped (AttemptRefreshlogin())");
-                                Host.UI.ShowMessageDialog("Your login session has expired. Please log in again.",
-                                        "Session Expired",
-                                        "Geometry.Alert");
-                                log.Info("Session expired box ");
-                                OnSignOut(null);
-                            });
-                        }
+                                Application.Current.Dispatcher.Invoke(() =>
+                                {
+                                    connectivityCheckTimer.Stop();
+                                    log.Info("Connectivity timer stopped (AttemptRefreshlogin())");
+                                    Host.UI.ShowMessageDialog("Your login session has expired. Please log in again.",
+                                            "Session Expired",
+                                            "Geometry.Alert");
+                                    log.Info("Session expired box ");
+                                    OnSignOut(null);
+                                });
+                            }
                         }
                         catch (Exception ex)
                         {

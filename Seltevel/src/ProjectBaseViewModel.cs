@@ -163,39 +163,39 @@ namespace Seltevel
             try
             {
 
-            await fileSync.PullAsync(Host, CancellationToken.None);
+                await fileSync.PullAsync(Host, CancellationToken.None);
 
-            var fileSaveResult = await AddOrUpdateFiles(progress, taggedFiles, connectPath, checkInConnectPathAlone);
-            var changedSettings = new List<SettingsData>();
+                var fileSaveResult = await AddOrUpdateFiles(progress, taggedFiles, connectPath, checkInConnectPathAlone);
+                var changedSettings = new List<SettingsData>();
 
-            // Set connect metadata to default
-            progress?.Report("Configuring project...");
+                // Set connect metadata to default
+                progress?.Report("Configuring project...");
 
-            using (var storage = new Storage(aos.CurrentProjectPath))
-            {
-                foreach (var file in fileSaveResult.PushedFiles.Where(ff => ff.StoreFileLocalId > 0))
+                using (var storage = new Storage(aos.CurrentProjectPath))
                 {
-                    var storeFile = storage.Files.Get(file.StoreFileLocalId);
-                    if (storeFile != null)
+                    foreach (var file in fileSaveResult.PushedFiles.Where(ff => ff.StoreFileLocalId > 0))
                     {
-                        if (Guid.TryParse(storeFile.Identifier, out _))
-                            aot.Warn("Skipping file add due to absence of valid Identifier. Name=" + storeFile.Name + ", Identifier=" + storeFile.Identifier);
-                        else
+                        var storeFile = storage.Files.Get(file.StoreFileLocalId);
+                        if (storeFile != null)
                         {
-                            foreach (var setting in file.Settings)
+                            if (Guid.TryParse(storeFile.Identifier, out _))
+                                aot.Warn("Skipping file add due to absence of valid Identifier. Name=" + storeFile.Name + ", Identifier=" + storeFile.Identifier);
+                            else
                             {
-                                await SetProjectAttribute(setting, storeFile.Identifier);
+                                foreach (var setting in file.Settings)
+                                {
+                                    await SetProjectAttribute(setting, storeFile.Identifier);
+                                }
+                                changedSettings.AddRange(file.Settings);
                             }
-                            changedSettings.AddRange(file.Settings);
                         }
                     }
                 }
-            }
 
-            if (changedSettings.Any())
-                Host.Invoke<ProjectSetup_FilesChangedExternally>(m => m(this, changedSettings));
+                if (changedSettings.Any())
+                    Host.Invoke<ProjectSetup_FilesChangedExternally>(m => m(this, changedSettings));
 
-            return fileSaveResult;
+                return fileSaveResult;
             }
             finally
             {

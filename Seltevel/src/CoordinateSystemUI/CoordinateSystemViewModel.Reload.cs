@@ -126,11 +126,11 @@ namespace Seltevel.CoordinateSystemUI
             IsBusy = true;
             try
             {
-            var coordinateSystemDefinition = GetCoordinateSystemDefinition();
-#pragma warning disable CS0436 // Type conflicts with imported type
-            var response = await coordinatesAPIClient.CreateAsync(coordinateSystemDefinition.CoordinateSystem);
-#pragma warning restore CS0436 // Type conflicts with imported type
-            return response?.CoordinateSystem.Id;
+                var coordinateSystemDefinition = GetCoordinateSystemDefinition();
+    #pragma warning disable CS0436 // Type conflicts with imported type
+                var response = await coordinatesAPIClient.CreateAsync(coordinateSystemDefinition.CoordinateSystem);
+    #pragma warning restore CS0436 // Type conflicts with imported type
+                return response?.CoordinateSystem.Id;
             }
             finally
             {

@@ -173,23 +173,23 @@ namespace Seltevel.ProjectSetup
                 {
                     try
                     {
-                    using (Storage store = new Storage(AppSettings.CurrentProjectPath))
-                    {
-                        this.Progress = new Progress();
-                        this.Progress.Report("FileTree.RemovingFile");
-
-                        Brimeto.Connect.Data.Models.LocalFile localFile = store.Files.Get((long)param.ID);
-                        if (localFile != null)
+                        using (Storage store = new Storage(AppSettings.CurrentProjectPath))
                         {
-                            var currentFile = new FileAttachment(localFile);
-                            await RemoveDeletedFiles(this.Progress, new List<SettingsData>() { SettingsItem }, new List<FileAttachment>() { currentFile });
-                            projectFoldersClient.RemoveFile(param);
-                            FilterConnectFiles(this.SearchText);
-                            Host.Invoke<ProjectSetup_FilesChangedExternally>(m => m(this, new List<SettingsData>() { SettingsItem }));
+                            this.Progress = new Progress();
+                            this.Progress.Report("FileTree.RemovingFile");
 
+                            Brimeto.Connect.Data.Models.LocalFile localFile = store.Files.Get((long)param.ID);
+                            if (localFile != null)
+                            {
+                                var currentFile = new FileAttachment(localFile);
+                                await RemoveDeletedFiles(this.Progress, new List<SettingsData>() { SettingsItem }, new List<FileAttachment>() { currentFile });
+                                projectFoldersClient.RemoveFile(param);
+                                FilterConnectFiles(this.SearchText);
+                                Host.Invoke<ProjectSetup_FilesChangedExternally>(m => m(this, new List<SettingsData>() { SettingsItem }));
+
+                            }
+                            this.Progress = null;
                         }
-                        this.Progress = null;
-                    }
                     }
                     catch (Exception exception)
                     {

@@ -438,36 +438,36 @@ namespace Seltevel.ProjectSetup.Pipelines
 
             try
             {
-            if (IsCoverDefMethodCsvFile)
-            {
-                var filePath = ViewParam.ComputeCoverOptions.CoverFilePath;
-
-                if (File.Exists(filePath) == false)
+                if (IsCoverDefMethodCsvFile)
                 {
-                    // if backend, file may be in the store, pull from there
-                    filePath = await LoadFileFromStore(filePath);
-                }
+                    var filePath = ViewParam.ComputeCoverOptions.CoverFilePath;
 
-                if (!string.IsNullOrEmpty(filePath))
-                {
-                    ComputeCoverDataTable = new System.Data.DataTable();
-                    var lines = File.ReadAllLines(filePath);
-                    if (lines != null && lines.Length > 0)
+                    if (File.Exists(filePath) == false)
                     {
-                        // columns
-                        ComputeCoverDataTable.Columns.AddRange(lines.First().Split(',').Select(h => new System.Data.DataColumn(h)).ToArray());
+                        // if backend, file may be in the store, pull from there
+                        filePath = await LoadFileFromStore(filePath);
                     }
 
-                    if (lines != null && lines.Length > 1)
+                    if (!string.IsNullOrEmpty(filePath))
                     {
-                        foreach (var l in lines.Skip(1).Take(100))
+                        ComputeCoverDataTable = new System.Data.DataTable();
+                        var lines = File.ReadAllLines(filePath);
+                        if (lines != null && lines.Length > 0)
                         {
-                            // Add the first 100 rows to the data table for display
-                            ComputeCoverDataTable.LoadDataRow(l.Split(',').ToArray(), true);
+                            // columns
+                            ComputeCoverDataTable.Columns.AddRange(lines.First().Split(',').Select(h => new System.Data.DataColumn(h)).ToArray());
+                        }
+
+                        if (lines != null && lines.Length > 1)
+                        {
+                            foreach (var l in lines.Skip(1).Take(100))
+                            {
+                                // Add the first 100 rows to the data table for display
+                                ComputeCoverDataTable.LoadDataRow(l.Split(',').ToArray(), true);
+                            }
                         }
                     }
                 }
-            }
             }
             catch (Exception ex)
             {
