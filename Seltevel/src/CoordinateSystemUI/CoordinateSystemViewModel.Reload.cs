@@ -127,9 +127,9 @@ namespace Seltevel.CoordinateSystemUI
             try
             {
                 var coordinateSystemDefinition = GetCoordinateSystemDefinition();
-    #pragma warning disable CS0436 // Type conflicts with imported type
+#pragma warning disable CS0436 // Type conflicts with imported type
                 var response = await coordinatesAPIClient.CreateAsync(coordinateSystemDefinition.CoordinateSystem);
-    #pragma warning restore CS0436 // Type conflicts with imported type
+#pragma warning restore CS0436 // Type conflicts with imported type
                 return response?.CoordinateSystem.Id;
             }
             finally
