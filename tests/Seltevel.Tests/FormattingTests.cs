@@ -89,6 +89,9 @@ namespace Seltevel.Tests
             Assert.Equal("1.000 in⁶", inches6.ToString(System.Math.Pow(25.4, 6), new UnitSymbols()));
             Assert.True(inches6.TryParse("2 in⁶", new UnitSymbols(), out var parsedWarping));
             Assert.Equal(2 * System.Math.Pow(25.4, 6), parsedWarping, 3);
+
+            var density = new DensityFormatter(DensityUnit.PoundForcePerCubicFoot, DensityUnit.PoundForcePerCubicFoot, "F1", Invariant);
+            Assert.Equal("62.4 lbf/ft³", density.ToString(1000d, new UnitSymbols()));
         }
 
         [Fact]

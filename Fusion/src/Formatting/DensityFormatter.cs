@@ -10,7 +10,7 @@ namespace Fusion.Formatting
 
         private const double NewtonsInKilogram = 9.80665002864;
         private const double KilonewtonsInKilogram = 0.00980665002864;
-        private const double PoundsPerSquareFootInKilogramsPerSquareMeter = 0.204816;
+        private const double PoundsForcePerCubicFootInKilogramsPerCubicMeter = 0.0624279606;
 
         public DensityFormatter()
             : this(DensityUnit.KilogramsPerCubicMeter)
@@ -55,7 +55,7 @@ namespace Fusion.Formatting
                 }
                 case DensityUnit.PoundForcePerCubicFoot:
                 {
-                    return string.Format("{0}{1}{2}", (value * PoundsPerSquareFootInKilogramsPerSquareMeter).ToString(this.FormatString, this.FormatProvider), symbols.SeparatorBetweenNumberAndUnitSymbol, symbols.PoundForcePerCubicFoot);
+                    return string.Format("{0}{1}{2}", (value * PoundsForcePerCubicFootInKilogramsPerCubicMeter).ToString(this.FormatString, this.FormatProvider), symbols.SeparatorBetweenNumberAndUnitSymbol, symbols.PoundForcePerCubicFoot);
                 }
                 default:
                 {
@@ -121,7 +121,7 @@ namespace Fusion.Formatting
                 }
                 case DensityUnit.PoundForcePerCubicFoot:
                 {
-                    return value / PoundsPerSquareFootInKilogramsPerSquareMeter;
+                    return value / PoundsForcePerCubicFootInKilogramsPerCubicMeter;
                 }
                 default:
                 {
