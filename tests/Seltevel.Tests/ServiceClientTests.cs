@@ -119,8 +119,10 @@ namespace Seltevel.Tests
         {
             using (new LocalService(r => r.Path.EndsWith("/geoip")
                 ? (200, "{\"geoip\":{\"Country_code\":\"NZ\",\"City\":\"Christchurch\",\"Latitude\":-43.5}}")
+                : r.Path.EndsWith(".xsl") ? (404, "")
                 : (200, "Stylesheets/Reports/Stakeout.xsl\nStylesheets/Reports/Survey.xsl\nStylesheets/Pipelines/Tally.xsl\nStylesheets/readme.txt")))
             using (var program = new ProgramServices())
+            using (var folder = new TestFolder())
             {
                 var sections = await program.Resolve<IDriveViewerClient>().GetReportStyleSheetsWithSections();
                 var location = await program.Resolve<IGeoIPClient>().GetAmbientLocation();
@@ -130,6 +132,7 @@ namespace Seltevel.Tests
                 Assert.Equal(2, sections.Count);
                 Assert.Equal("NZ", location.Country_code);
                 Assert.Equal(-43.5, location.Latitude);
+                await Assert.ThrowsAsync<HttpRequestException>(() => program.Resolve<IDriveViewerClient>().DownloadFileAsync("Stylesheets/Reports/Survey.xsl", Path.Combine(folder.Path, "Survey.xsl")));
             }
         }
 

@@ -105,12 +105,17 @@ namespace Seltevel.OtherAPIs
                                 copyTask.GetAwaiter().GetResult();
                             }).ConfigureAwait(false);
                         }
+                        else
+                        {
+                            throw new HttpRequestException($"Style sheet {fileId} could not be downloaded: {(int)response.StatusCode} {response.ReasonPhrase}");
+                        }
                     }
                 }
             }
             catch (Exception exc)
             {
                 log.Error("Problem downloading style sheet", exc);
+                throw;
             }
         }
 
