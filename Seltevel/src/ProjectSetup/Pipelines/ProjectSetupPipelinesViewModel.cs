@@ -430,10 +430,10 @@ namespace Seltevel.ProjectSetup.Pipelines
         }
 
         [PublishedMethod(InvokeIn.MainThread)]
-        public void ProjectSetup_ProjectReferenceFilesChanged(IEnumerable<long> additions, IEnumerable<long> deletions, IEnumerable<long> updates)
+        public async void ProjectSetup_ProjectReferenceFilesChanged(IEnumerable<long> additions, IEnumerable<long> deletions, IEnumerable<long> updates)
         {
             var priorFxl = SelectedFxlFile?.Path;
-            InitializeFxlList();
+            await InitializeFxlList();
 
             if (!string.IsNullOrEmpty(priorFxl))
             {
@@ -477,14 +477,14 @@ namespace Seltevel.ProjectSetup.Pipelines
 
             if (ProjectIsOpen)
             {
-                InitializeFxlList();
+                await InitializeFxlList();
                 await LoadPipelines();
             }
         }
 
         private async Task DoInit()
         {
-            InitializeFxlList();
+            await InitializeFxlList();
 
             await LoadPipelines();
         }
@@ -1215,14 +1215,14 @@ namespace Seltevel.ProjectSetup.Pipelines
         /// Queries connect for file IDs that are tagged appropriately, then opens them from the local file store, and
         /// updates this component's fxl file attachment collection 
         /// </summary>
-        private void InitializeFxlList()
+        private async Task InitializeFxlList()
         {
             try
             {
                 LoadingStatus = "Initializing fxl files...";
 
                 //Have to run on this thread to call "Host.Invoke"
-                Application.Current.Dispatcher.Invoke(async () =>
+                await Application.Current.Dispatcher.Invoke(async () =>
                {
                    FxlFiles.Clear();
                    if (FeatureCodes != null) FeatureCodes.Clear();
